@@ -166,20 +166,22 @@ public partial class MENURES : MonoBehaviour
   }
 
   // text output (fonts from GAME_RES); py counts from the top
-  void jprint_border(int px, int py, int font, string s, Color fg, Color bg) { jprint_border_tex(TEX_text, px, py, font, s, fg, bg); }
-  void jprint_border_debugA(int px, int py, int font, string s, Color fg, Color bg) { jprint_border_tex(TEX_debugtext_A, px, py, font, s, fg, bg); }
-  void jprint_border_debugB(int px, int py, int font, string s, Color fg, Color bg) { jprint_border_tex(TEX_debugtext_B, px, py, font, s, fg, bg); }
-  void jprint_border_debugC(int px, int py, int font, string s, Color fg, Color bg) { jprint_border_tex(TEX_debugtext_C, px, py, font, s, fg, bg); }
-  void jprint_border_debugA_pal(int px, int py, int font, string s, Color fg) { jprint_border_tex_pal(TEX_debugtext_A, px, 511 - py, -1, font, s, fg); }
-  void jprint_border_debugB_pal(int px, int py, int font, string s, Color fg) { jprint_border_tex_pal(TEX_debugtext_B, px, 511 - py, -1, font, s, fg); }
-  void jprint_border_debugC_pal(int px, int py, int font, string s, Color fg) { jprint_border_tex_pal(TEX_debugtext_C, px, 511 - py, -1, font, s, fg); }
+  void jprint_border(int px, int py, int font, string s, Color fg, Color bg) { jprint_border_set(TEX_text.SetPixel, px, 511 - py, font, s, fg, bg); }
+  void jprint_border_debugA(int px, int py, int font, string s, Color fg, Color bg) { jprint_border_set(TEX_debugtext_A.SetPixel, px, 511 - py, font, s, fg, bg); }
+  void jprint_border_debugB(int px, int py, int font, string s, Color fg, Color bg) { jprint_border_set(TEX_debugtext_B.SetPixel, px, 511 - py, font, s, fg, bg); }
+  void jprint_border_debugC(int px, int py, int font, string s, Color fg, Color bg) { jprint_border_set(TEX_debugtext_C.SetPixel, px, 511 - py, font, s, fg, bg); }
+  void jprint_border_HSCR(int px, int py, int font, string s, Color fg, Color bg, bool center) { jprint_border_set(SetPixelHSCR, jprint_start_x(px, font, s, center), 511 - py, font, s, fg, bg); }
+  void jprint_border_debugA_pal(int px, int py, int font, string s, Color fg) { jprint_pal_set(TEX_debugtext_A.SetPixel, px, 511 - py, -1, font, s, fg); }
+  void jprint_border_debugB_pal(int px, int py, int font, string s, Color fg) { jprint_pal_set(TEX_debugtext_B.SetPixel, px, 511 - py, -1, font, s, fg); }
+  void jprint_border_debugC_pal(int px, int py, int font, string s, Color fg) { jprint_pal_set(TEX_debugtext_C.SetPixel, px, 511 - py, -1, font, s, fg); }
+  void jprint_border_HSCR_pal(int px, int py, int font, string s, Color fg, bool center) { jprint_pal_set(SetPixelHSCR, jprint_start_x(px, font, s, center), 511 - py, -1, font, s, fg); }
   // the title rows are stored top first (see UV_title), so its text runs downwards from py
-  void jprint_border_TNLOGO_pal(int px, int py, int font, string s, Color fg) { jprint_border_tex_pal(TEX_title, px, py, 1, font, s, fg); }
+  void jprint_border_TNLOGO_pal(int px, int py, int font, string s, Color fg) { jprint_pal_set(TEX_title.SetPixel, px, py, 1, font, s, fg); }
 
-  // outline pass in bg, then the text in fg
-  void jprint_border_tex(Texture2D tex, int px, int py, int font, string s, Color fg, Color bg)
+  // outline pass in bg, then the text in fg; jp_y is the top row, text runs downwards
+  void jprint_border_set(System.Action<int, int, Color> setpixel, int px, int jp_y, int font, string s, Color fg, Color bg)
   {
-    int jp_x, jp_y = 511 - py, charx, charwidth, bx, bh, dx, dy;
+    int jp_x, charx, charwidth, bx, bh, dx, dy;
     for (int pass = 0; pass < 2; pass++)
     {
       jp_x = px;
@@ -192,20 +194,20 @@ public partial class MENURES : MonoBehaviour
             if (tnfonts[font, bh * tnbitmapwidth[font] + charx + bx].r > 0)
             {
               if (pass == 1)
-                tex.SetPixel(jp_x + bx, jp_y - bh, fg);
+                setpixel(jp_x + bx, jp_y - bh, fg);
               else
                 for (dx = -1; dx <= 1; dx++)
                   for (dy = -1; dy <= 1; dy++)
                     if (dx != 0 || dy != 0)
-                      tex.SetPixel(jp_x + bx + dx, jp_y - bh + dy, bg);
+                      setpixel(jp_x + bx + dx, jp_y - bh + dy, bg);
             }
         jp_x += charwidth;
       }
     }
   }
 
-  // anti-aliased, no outline; font pixels at 30/255 or below are left out
-  void jprint_border_tex_pal(Texture2D tex, int px, int jp_y, int jp_dy, int font, string s, Color fg)
+  // anti-aliased, no outline; font pixels at 30/255 or below are left out; jp_dy is the row step
+  void jprint_pal_set(System.Action<int, int, Color> setpixel, int px, int jp_y, int jp_dy, int font, string s, Color fg)
   {
     int jp_x = px, charx, charwidth, bx, bh;
     float r;
@@ -218,7 +220,7 @@ public partial class MENURES : MonoBehaviour
         {
           r = tnfonts[font, bh * tnbitmapwidth[font] + charx + bx].r / 255.0f;
           if (r > 30.0f / 255.0f)
-            tex.SetPixel(jp_x + bx, jp_y + jp_dy * bh, new Color(r * fg.r, r * fg.g, r * fg.b, 1.0f));
+            setpixel(jp_x + bx, jp_y + jp_dy * bh, new Color(r * fg.r, r * fg.g, r * fg.b, 1.0f));
         }
       jp_x += charwidth;
     }
@@ -231,6 +233,7 @@ public partial class MENURES : MonoBehaviour
       HELP_SCREEN_TEX_ORIG[x + 512 * y] = c;
   }
 
+  // centred text starts half its width to the left
   int jprint_start_x(int px, int font, string s, bool center)
   {
     int w = 0;
@@ -238,51 +241,5 @@ public partial class MENURES : MonoBehaviour
       for (int i = 0; i < s.Length; i++)
         w += tncharxoff[font, s[i] - 31] - tncharxoff[font, s[i] - 32];
     return px - w / 2;
-  }
-
-  void jprint_border_HSCR(int px, int py, int font, string s, Color fg, Color bg, bool center)
-  {
-    int jp_x, jp_y = 511 - py, charx, charwidth, bx, bh, dx, dy;
-    for (int pass = 0; pass < 2; pass++)
-    {
-      jp_x = jprint_start_x(px, font, s, center);
-      for (int i = 0; i < s.Length; i++)
-      {
-        charx = tncharxoff[font, s[i] - 32];
-        charwidth = tncharxoff[font, s[i] - 31] - charx;
-        for (bx = 0; bx < charwidth; bx++)
-          for (bh = 0; bh < tnbitmapheight[font]; bh++)
-            if (tnfonts[font, bh * tnbitmapwidth[font] + charx + bx].r > 0)
-            {
-              if (pass == 1)
-                SetPixelHSCR(jp_x + bx, jp_y - bh, fg);
-              else
-                for (dx = -1; dx <= 1; dx++)
-                  for (dy = -1; dy <= 1; dy++)
-                    if (dx != 0 || dy != 0)
-                      SetPixelHSCR(jp_x + bx + dx, jp_y - bh + dy, bg);
-            }
-        jp_x += charwidth;
-      }
-    }
-  }
-
-  void jprint_border_HSCR_pal(int px, int py, int font, string s, Color fg, bool center)
-  {
-    int jp_x = jprint_start_x(px, font, s, center), jp_y = 511 - py, charx, charwidth, bx, bh;
-    float r;
-    for (int i = 0; i < s.Length; i++)
-    {
-      charx = tncharxoff[font, s[i] - 32];
-      charwidth = tncharxoff[font, s[i] - 31] - charx;
-      for (bx = 0; bx < charwidth; bx++)
-        for (bh = 0; bh < tnbitmapheight[font]; bh++)
-        {
-          r = tnfonts[font, bh * tnbitmapwidth[font] + charx + bx].r / 255.0f;
-          if (r > 30.0f / 255.0f)
-            SetPixelHSCR(jp_x + bx, jp_y - bh, new Color(r * fg.r, r * fg.g, r * fg.b, 1.0f));
-        }
-      jp_x += charwidth;
-    }
   }
 }
