@@ -48,6 +48,15 @@ static class Run
         return dir;
     }
 
+    // A fresh folder, the menu started, and `return` pressed: the mission's first frame has run.
+    public static void Game()
+    {
+        Folder();
+        Host.Start(false);
+        Host.Frame("return");
+        Assert.Equal(Host.GameScene, Host.Scene);
+    }
+
     // Starts the menu and runs the given frames (one input line each, "N:" repeats).
     public static void Lines(params string[] lines)
     {
