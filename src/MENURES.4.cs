@@ -1323,10 +1323,10 @@ public partial class MENURES : MonoBehaviour
                 for (tx = 0; tx < 640; tx++)
                 {
                     // The mask is read flipped: 511 - ty, so the mask texture must be at least 512
-                    // pixels high. A dark mask pixel (red < 0.5) makes the matching title pixel
-                    // fully transparent.
+                    // pixels high. A dark mask pixel (red byte < 128) makes the matching title
+                    // pixel fully transparent.
                     tcol = TEX_logo_mask.GetPixel(tx, 511 - ty);
-                    if (tcol.r < 0.5)
+                    if (tcol.r < 128)
                     {
                         TEX_title_orig[tx + (640 * ty)].a = 0;
                     }

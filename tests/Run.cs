@@ -40,13 +40,29 @@ static class Run
         Directory.CreateDirectory(dir);
         if (data) GameData.Write(dir);
         Directory.SetCurrentDirectory(dir);
+        Fresh();
+        return dir;
+    }
+
+    // The scripts' statics and the engine's clock as at a new start of the program.
+    public static void Fresh()
+    {
         foreach ((FieldInfo f, object value) in start) f.SetValue(null, Copy(value));
         Time.time = 0f;
         Time.realtimeSinceStartup = 0f;
         UnityEngine.Random.Reset();
         Screen.SetResolution(1920, 1080, FullScreenMode.FullScreenWindow);
-        return dir;
     }
+
+    // A script's own (private) field or method, for checks the scene does not show otherwise.
+    const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+    public static T Get<T>(object script, string name) => (T)script.GetType().GetField(name, Any).GetValue(script);
+
+    public static T Get<T>(Type type, string name) => (T)type.GetField(name, Any).GetValue(null);
+
+    public static object Call(object script, string name, params object[] args) =>
+        script.GetType().GetMethod(name, Any).Invoke(script, args);
 
     // A fresh folder, the menu started, and `return` pressed: the mission's first frame has run.
     public static void Game()
