@@ -1,9 +1,11 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Builds the enemies and the static objects from the mission objects in Awake (after RES). An
 /// AI-controlled object is an enemy (a camera-facing sprite), every other one a static box of one
-/// terrain cell. Update hides the explosion again.
+/// terrain cell. Update hides the explosion again and ends the mission: all enemies destroyed, or
+/// escape; when the end screen is over, the menu scene is loaded.
 /// </summary>
 public class Enemies : MonoBehaviour {
 	public static int Enemy_number;
@@ -130,6 +132,22 @@ public class Enemies : MonoBehaviour {
 	}
 
 	void Update() {
+		int i, alive = 0;
 		if (Time.time > explosion_end) GO_explosion.SetActive(false);
+		// Missionsende: kein Gegner mehr am Leben (1) oder Abbruch mit Escape (0)
+		if (!HUDMapDisplay.endscreen) {
+			for (i = 0; i < Enemy_number; i++) {
+				if (Enemy_health[i] >= 1f) alive++;
+			}
+			if (alive == 0) {
+				HUDMapDisplay.escape_mode = 1;
+				HUDMapDisplay.endscreen = true;
+			}
+			if (Input.GetKeyDown("escape")) {
+				HUDMapDisplay.escape_mode = 0;
+				HUDMapDisplay.endscreen = true;
+			}
+		}
+		if (HUDMapDisplay.endscreen_exit) SceneManager.LoadScene("Menu");
 	}
 }
