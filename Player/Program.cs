@@ -78,6 +78,8 @@ public static class Host
         {
             c.gripped = c.triggerPressed = c.menuPressed = c.padPressed = false;
             c.pad_x = 0f;
+            c.transform.localPosition = Scenes.ControllerOffset(c);
+            c.transform.localRotation = Quaternion.identity;
         }
         foreach (string raw in line.Split(','))
         {
@@ -112,7 +114,20 @@ public static class Host
         else if (what == "trigger") c.triggerPressed = true;
         else if (what == "menu") c.menuPressed = true;
         else if (what == "pad") c.padPressed = true;
-        else if (what.StartsWith("pad_x=")) c.pad_x = float.Parse(what.Substring(6), CultureInfo.InvariantCulture);
+        else if (what.Contains('='))
+        {
+            // The hand's pose for this frame: pad_x, an offset from its place (x, y, z) or a turn
+            // (yaw, pitch) in degrees.
+            string key = what.Substring(0, what.IndexOf('='));
+            float value = float.Parse(what.Substring(key.Length + 1), CultureInfo.InvariantCulture);
+            Transform t = c.transform;
+            if (key == "pad_x") c.pad_x = value;
+            else if (key == "x") t.localPosition += new Vector3(value, 0f, 0f);
+            else if (key == "y") t.localPosition += new Vector3(0f, value, 0f);
+            else if (key == "z") t.localPosition += new Vector3(0f, 0f, value);
+            else if (key == "yaw") t.localRotation = t.localRotation * Quaternion.Euler(0f, value, 0f);
+            else if (key == "pitch") t.localRotation = t.localRotation * Quaternion.Euler(value, 0f, 0f);
+        }
     }
 
     static void Each(string method)
@@ -171,15 +186,19 @@ public static class Scenes
     }
 
     // The VR stand-in: two hand controllers at fixed offsets from the camera.
+    public static Vector3 ControllerOffset(SteamVR_TrackedController c) =>
+        new Vector3(c.name.EndsWith("left") ? -0.25f : 0.25f, -0.4f, 0.4f);
+
     static void Controllers(string prefix, GameObject rig, List<SteamVR_TrackedController> controllers)
     {
         if (!XRDevice.isPresent) return;
         GameObject camera = Camera.main.gameObject;
         foreach (string side in new[] { "left", "right" })
         {
-            GameObject c = Child(prefix + side, camera, new Vector3(side == "left" ? -0.25f : 0.25f, -0.4f, 0.4f));
-            controllers.Add(c.AddComponent<SteamVR_TrackedController>());
-            if (prefix == "Controller ") Child("Model", c, new Vector3(0, 0, 0));
+            SteamVR_TrackedController c = Child(prefix + side, camera, new Vector3(0f, 0f, 0f)).AddComponent<SteamVR_TrackedController>();
+            c.transform.localPosition = ControllerOffset(c);
+            controllers.Add(c);
+            if (prefix == "Controller ") Child("Model", c.gameObject, new Vector3(0, 0, 0));
         }
     }
 
@@ -200,30 +219,9 @@ public static class Scenes
 
     static T Script<T>() where T : MonoBehaviour => new GameObject(typeof(T).Name).AddComponent<T>();
 
+    // The scripts' objects are made in Awake order, so they also update in that order.
     public static List<MonoBehaviour> Game(List<SteamVR_TrackedController> controllers)
     {
-        GameObject rig = Rig("[CameraRig]");
-        PlayerMovement player = rig.AddComponent<PlayerMovement>();
-        Mesh weapon = new Mesh();
-        weapon.vertices = new Vector3[4];
-        player.ARM_WEAPON_A_RECHTS_OBJ = weapon;
-        player.ARM_WEAPON_B_RECHTS_OBJ = weapon;
-        player.ARM_RECHTS_TEX_COLOR = Blank(256, 256);
-        player.ARM_RECHTS_TEX_ALPHA = Blank(256, 256);
-        player.laser_tex_rot = Blank(64, 64);
-        player.laser_tex_blau = Blank(64, 64);
-        player.tn_rain = AudioClip.Create("tn_rain", 22050, 1, 22050, false);
-        new GameObject("PS_JumpJet").AddComponent<ParticleSystem>();
-        foreach (string effect in new[] { "PS_Snow-Type_A", "PS_Snow-Type_B", "PS_Rain-Type_A", "PS_Rain-Type_B" })
-        {
-            new GameObject(effect).AddComponent<ParticleSystem>();
-        }
-        foreach (string image in new[] { "HUDMAP", "HUDTARGETCROSS", "HUDENEMY" })
-        {
-            new GameObject(image).AddComponent<RawImage>();
-        }
-        Controllers("Controller ", rig, controllers);
-
         RES res = Script<RES>();
         res.hlmtx_mask = Blank(640, 400);
         res.Sternenhimmel = Blank(512, 512);
@@ -236,6 +234,20 @@ public static class Scenes
         terrain.nightsky_tex = Blank(512, 512);
         terrain.rauschen_tex = Blank(256, 256);
         PrepareTrees trees = Script<PrepareTrees>();
+
+        GameObject rig = Rig("[CameraRig]");
+        PlayerMovement player = rig.AddComponent<PlayerMovement>();
+        Mesh weapon = new Mesh();
+        weapon.vertices = new Vector3[4];
+        player.ARM_WEAPON_A_RECHTS_OBJ = weapon;
+        player.ARM_WEAPON_B_RECHTS_OBJ = weapon;
+        player.ARM_RECHTS_TEX_COLOR = Blank(256, 256);
+        player.ARM_RECHTS_TEX_ALPHA = Blank(256, 256);
+        player.laser_tex_rot = Blank(64, 64);
+        player.laser_tex_blau = Blank(64, 64);
+        player.tn_rain = AudioClip.Create("tn_rain", 22050, 1, 22050, false);
+        Controllers("Controller ", rig, controllers);
+
         HUDMapDisplay hud = Script<HUDMapDisplay>();
         hud.HELMHEALTH_TEX = Blank(512, 512);
         hud.HELMWARNING_TEX = Blank(128, 128);
@@ -244,6 +256,16 @@ public static class Scenes
         hud.PLAY_TEX_HELP_3 = Blank(512, 512);
         hud.HUDENERGY_TEX = Blank(256, 256);
         PrepareUpdate update = Script<PrepareUpdate>();
+
+        new GameObject("PS_JumpJet").AddComponent<ParticleSystem>();
+        foreach (string effect in new[] { "PS_Snow-Type_A", "PS_Snow-Type_B", "PS_Rain-Type_A", "PS_Rain-Type_B" })
+        {
+            new GameObject(effect).AddComponent<ParticleSystem>();
+        }
+        foreach (string image in new[] { "HUDMAP", "HUDTARGETCROSS", "HUDENEMY" })
+        {
+            new GameObject(image).AddComponent<RawImage>();
+        }
         return new List<MonoBehaviour> { res, enemies, weather, sky, terrain, trees, player, hud, update };
     }
 }

@@ -102,6 +102,7 @@ public class PlayerMovement: MonoBehaviour {
   private MeshRenderer ARM_OBEN_LINKS_MR;
   private GameObject GO_arm_oben_links;
   private Vector3 Ellbogen_rechts_last;
+  private Vector3 Ellbogen_links_last;
 
   public static GameObject GO_arm_dummy;
 
@@ -1004,7 +1005,7 @@ public class PlayerMovement: MonoBehaviour {
           }
           else {
             string Logfile_Zeile1 = "ERROR reading wav-file: "+MENURES.ALL_MUSIC[m];
-            File.AppendAllLines("TNStartupLog.txt", new [] {Logfile_Zeile1});
+            File.AppendAllLines("UNIVTNStartupLog.txt", new [] {Logfile_Zeile1});
           }
         }
       }
@@ -1298,8 +1299,8 @@ public class PlayerMovement: MonoBehaviour {
       if (Input.GetAxis("XboxLeftTrigger")<0.3f) {
         xbox_TriggerPressed_last = false;
       }
+      xbox_TriggerPressed_once = false;
       if (Input.GetAxis("XboxLeftTrigger")>0.8f) {
-        xbox_TriggerPressed_once = false;
         if (!xbox_TriggerPressed_last) {
           xbox_TriggerPressed_once = true;
         }
@@ -2028,14 +2029,14 @@ public class PlayerMovement: MonoBehaviour {
         if (sin_quadrat >= 0f) {
           float desired_y = Mathf.Sqrt( sin_quadrat );
           ellbogen = schulter - (desired_y*cam_right) + (desired_x*cam_forward);
-          Ellbogen_rechts_last.x = desired_y;
-          Ellbogen_rechts_last.y = desired_z;
-          Ellbogen_rechts_last.z = desired_x;
+          Ellbogen_links_last.x = desired_y;
+          Ellbogen_links_last.y = desired_z;
+          Ellbogen_links_last.z = desired_x;
         }
         else {
-          float desired_y = Ellbogen_rechts_last.x;
-          desired_z = Ellbogen_rechts_last.y + 0.5f;
-          desired_x = Ellbogen_rechts_last.z;
+          float desired_y = Ellbogen_links_last.x;
+          desired_z = Ellbogen_links_last.y + 0.5f;
+          desired_x = Ellbogen_links_last.z;
           ellbogen = schulter - (desired_y*cam_right) + (desired_x*cam_forward);
         }
 
