@@ -113,7 +113,7 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         internal float[] data;
-        public int samples, channels, frequency;
+        internal int samples, channels, frequency;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
             new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };

@@ -115,7 +115,7 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
         public Vector3 localPosition;
         public Quaternion localRotation = Quaternion.identity;
-        public Vector3 localScale = Vector3.one;
+        public Vector3 localScale = new Vector3(1, 1, 1);
 
         public Transform parent
         {
@@ -156,8 +156,8 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
+        public Vector3 right => rotation * new Vector3(1, 0, 0);
+        public Vector3 up => rotation * new Vector3(0, 1, 0);
 
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 

@@ -40,8 +40,6 @@ namespace UnityEngine
             for (int l = 0; l < count; l++) mips[l] = new Color32[MipWidth(l) * MipHeight(l)];
         }
 
-        public int mipmapCount => mips.Length;
-
         internal int MipWidth(int level) => Math.Max(1, width >> level);
         internal int MipHeight(int level) => Math.Max(1, height >> level);
 
@@ -256,7 +254,7 @@ namespace UnityEngine
         public Vector2[] uv { get => (Vector2[])uvArray.Clone(); set => uvArray = (Vector2[])value.Clone(); }
         public Color32[] colors32 { get => (Color32[])colorArray.Clone(); set => colorArray = (Color32[])value.Clone(); }
         public int[] triangles { get => (int[])triangleArray.Clone(); set => triangleArray = (int[])value.Clone(); }
-        public Vector3[] normals => (Vector3[])normalArray.Clone();
+        internal Vector3[] normals => (Vector3[])normalArray.Clone();
 
         public void RecalculateNormals()
         {
