@@ -233,8 +233,8 @@ public class PrepareTrees : MonoBehaviour
 
                             // Quad half-width is source width / 80 and height is source height /
                             // 40, so size follows the source image.
-                            dx = RES.obj_tex_sx[(Int32)(15 - h)] / tmp0;
-                            dy = RES.obj_tex_sy[(Int32)(15 - h)] / tmp1;
+                            dx = RES.obj_tex_sx[RES.obj_tex_index[15 - h]] / tmp0;
+                            dy = RES.obj_tex_sy[RES.obj_tex_index[15 - h]] / tmp1;
                             RES.tile_map_size[m].x = dx;
                             RES.tile_map_size[m].y = dy;
 

@@ -177,7 +177,7 @@ public class RES : MonoBehaviour {
 
 	int read_int(int offset, ref byte[] res)
 	{
-		return res[offset] | (res[offset+1] << 8) | (res[offset+2] << 8) | (res[offset+3] << 8);
+		return res[offset] | (res[offset+1] << 8) | (res[offset+2] << 16) | (res[offset+3] << 24);
 	}
 	
 	float read_fixed(int offset, ref byte[] res)
@@ -1054,7 +1054,7 @@ public class RES : MonoBehaviour {
 				int yt = y - 1;
 				if (yt < 0)											yt = extract_bitmap_sizey - 1;
 				int yd = y + 1;
-				if (yd == extract_bitmap_sizex)						yd = 0;
+				if (yd == extract_bitmap_sizey)						yd = 0;
 				cur = src[x + y * extract_bitmap_sizex];
 				t = src[x + yt * extract_bitmap_sizex];
 				l = src[xr + y * extract_bitmap_sizex];
@@ -1088,7 +1088,7 @@ public class RES : MonoBehaviour {
 				int yt = y - 1;
 				if (yt < 0)											yt = extract_bitmap_sizey - 1;
 				int yd = y + 1;
-				if (yd == extract_bitmap_sizex)						yd = 0;
+				if (yd == extract_bitmap_sizey)						yd = 0;
 				cur = src[x + y * extract_bitmap_sizex];
 				t = src[x + yt * extract_bitmap_sizex];
 				l = src[xr + y * extract_bitmap_sizex];

@@ -64,7 +64,7 @@ static class Run
     public static object Call(object script, string name, params object[] args) =>
         script.GetType().GetMethod(name, Any).Invoke(script, args);
 
-    // A fresh folder, the menu started, and `return` pressed: the mission's first frame has run.
+    // A fresh folder, the menu started, and `return` pressed: the game scene has woken up.
     public static void Game()
     {
         Folder();
