@@ -545,9 +545,9 @@ public class HUDMapDisplay : MonoBehaviour {
 			aabb_max.x /= 6.0f;
 			aabb_max.z -= 1536.0f;
 			aabb_max.z /= 6.0f;
-			y1 = 512 - (int)aabb_min.x;
+			y1 = 511 - (int)aabb_min.x;
 			x1 = (int)aabb_min.z;
-			y2 = 512 - (int)aabb_max.x;
+			y2 = 511 - (int)aabb_max.x;
 			x2 = (int)aabb_max.z;
 			tempcol = Color.grey;
 			// The corners are sorted so the loops below always run from min to max, whatever the
@@ -1355,6 +1355,7 @@ public class HUDMapDisplay : MonoBehaviour {
 		}
 		
 		endscreen = false;
+		Helm_is_not_visible = false;
 		endscreen_visible = false;
 		endscreen_exit = false;
 		endscreen_start = 0.0f;
