@@ -59,8 +59,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width = 1920, height = 1080;
-        public static FullScreenMode fullScreenMode = FullScreenMode.FullScreenWindow;
+        internal static int width = 1920, height = 1080;
+        internal static FullScreenMode fullScreenMode = FullScreenMode.FullScreenWindow;
 
         public static Resolution[] resolutions => new[]
         {

@@ -17,10 +17,7 @@ namespace UnityEngine
         public static void DestroyImmediate(Object o)
         {
             if (o is GameObject g) g.Remove();
-            else if (o is Component c && c.gameObject != null) c.gameObject.components.Remove(c);
         }
-
-        public override string ToString() => name;
     }
 
     public sealed class GameObject : Object
@@ -31,7 +28,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         bool active = true;
 
-        public string tag = "Untagged";
+        internal string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
 
@@ -93,9 +90,7 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
     }
 
@@ -113,15 +108,11 @@ namespace UnityEngine
     {
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
-        public Vector3 localPosition;
-        public Quaternion localRotation = Quaternion.identity;
+        internal Vector3 localPosition;
+        internal Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = new Vector3(1, 1, 1);
 
-        public Transform parent
-        {
-            get => parentTransform;
-            set => SetParent(value);
-        }
+        internal Transform parent => parentTransform;
 
         public void SetParent(Transform p)
         {

@@ -69,7 +69,7 @@ namespace UnityEngine
             return result;
         }
 
-        public Color32[] GetPixels32(int miplevel = 0) => (Color32[])mips[miplevel].Clone();
+        internal Color32[] GetPixels32(int miplevel = 0) => (Color32[])mips[miplevel].Clone();
 
         public void SetPixels(Color[] colors, int miplevel = 0) =>
             SetPixels(0, 0, MipWidth(miplevel), MipHeight(miplevel), colors, miplevel);
@@ -216,7 +216,7 @@ namespace UnityEngine
             name = shader.name;
         }
 
-        public Material(Material source)
+        internal Material(Material source)
         {
             shader = source.shader;
             name = source.name;
@@ -225,13 +225,13 @@ namespace UnityEngine
 
         public Texture mainTexture
         {
-            get => properties.TryGetValue("_MainTex", out object t) ? (Texture)t : null;
+            internal get => properties.TryGetValue("_MainTex", out object t) ? (Texture)t : null;
             set => properties["_MainTex"] = value;
         }
 
         public Color color
         {
-            get => properties.TryGetValue("_Color", out object c) ? (Color)c : Color.white;
+            internal get => properties.TryGetValue("_Color", out object c) ? (Color)c : Color.white;
             set => properties["_Color"] = value;
         }
 
