@@ -322,8 +322,8 @@ public class MenuTests
         Assert.Equal(new int[15], MENURES.RSB_SETTINGS_VALUE.Skip(16).Take(15));
     }
 
+    // Demo 1 alone is the stand-in data set (the start-up test).
     [Theory]
-    [InlineData("demo 1")]
     [InlineData("demo 2")]
     [InlineData("full")]
     public void Data_sets_are_found_by_their_files(string set)
@@ -350,9 +350,9 @@ public class MenuTests
             Copy(MENURES.ALL_RES[5], MENURES.ALL_RES[0..5]);
         }
         Host.Start(false);
-        Assert.Equal(set == "demo 1" || set == "full", Run.Get<bool>(typeof(MENURES), "RES_DEMO1_AVAIL"));
+        Assert.Equal(set == "full", Run.Get<bool>(typeof(MENURES), "RES_DEMO1_AVAIL"));
         Assert.Equal(set == "demo 2", Run.Get<bool>(typeof(MENURES), "RES_DEMO2_AVAIL"));
         Assert.Equal(set == "full", Run.Get<bool>(typeof(MENURES), "RES_FULL_AVAIL"));
-        Assert.Equal(set == "full" ? MENURES.ALL_RES[1] : set == "demo 2" ? MENURES.ALL_RES[7] : MENURES.ALL_RES[5], TN_Menu.GAME_RES);
+        Assert.Equal(set == "full" ? MENURES.ALL_RES[1] : MENURES.ALL_RES[7], TN_Menu.GAME_RES);
     }
 }
