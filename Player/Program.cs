@@ -167,21 +167,20 @@ public static class Scenes
 {
     static Texture2D Blank(int width, int height) => new Texture2D(width, height, TextureFormat.RGBA32, false);
 
-    static GameObject Child(string name, GameObject parent, Vector3 offset)
+    static GameObject Child(string name, GameObject parent)
     {
         GameObject g = new GameObject(name);
         g.transform.SetParent(parent.transform);
-        g.transform.localPosition = offset;
         return g;
     }
 
     static GameObject Rig(string name)
     {
         GameObject rig = new GameObject(name);
-        GameObject camera = Child("Camera (eye)", rig, new Vector3(0, 0, 0));
+        GameObject camera = Child("Camera (eye)", rig);
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
-        Child("Camera (ears)", camera, new Vector3(0, 0, 0));
+        Child("Camera (ears)", camera);
         return rig;
     }
 
@@ -195,10 +194,10 @@ public static class Scenes
         GameObject camera = Camera.main.gameObject;
         foreach (string side in new[] { "left", "right" })
         {
-            SteamVR_TrackedController c = Child(prefix + side, camera, new Vector3(0f, 0f, 0f)).AddComponent<SteamVR_TrackedController>();
+            SteamVR_TrackedController c = Child(prefix + side, camera).AddComponent<SteamVR_TrackedController>();
             c.transform.localPosition = ControllerOffset(c);
             controllers.Add(c);
-            if (prefix == "Controller ") Child("Model", c.gameObject, new Vector3(0, 0, 0));
+            if (prefix == "Controller ") Child("Model", c.gameObject);
         }
     }
 

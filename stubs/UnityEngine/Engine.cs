@@ -60,7 +60,6 @@ namespace UnityEngine
     public static class Screen
     {
         internal static int width = 1920, height = 1080;
-        internal static FullScreenMode fullScreenMode = FullScreenMode.FullScreenWindow;
 
         public static Resolution[] resolutions => new[]
         {
@@ -80,7 +79,6 @@ namespace UnityEngine
         {
             width = w;
             height = h;
-            fullScreenMode = mode;
         }
     }
 
