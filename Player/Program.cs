@@ -27,6 +27,7 @@ public static class Host
     {
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        TN_Menu.Export_Textures = Array.IndexOf(args, "--export") >= 0;
         Run(Console.In, Array.IndexOf(args, "--vr") >= 0);
         return Exceptions == 0 ? 0 : 1;
     }
@@ -81,12 +82,13 @@ public static class Host
             c.transform.localPosition = Scenes.ControllerOffset(c);
             c.transform.localRotation = Quaternion.identity;
         }
+        if (XRDevice.isPresent) Camera.main.transform.localRotation = Quaternion.identity;
         foreach (string raw in line.Split(','))
         {
             string token = raw.Trim();
             if (token.Length == 0) continue;
             int eq = token.IndexOf('=');
-            if (token.StartsWith("left ") || token.StartsWith("right ")) Controller(token);
+            if (token.StartsWith("left ") || token.StartsWith("right ") || token.StartsWith("head ")) Controller(token);
             else if (eq > 0) axes[token.Substring(0, eq).Trim()] = float.Parse(token.Substring(eq + 1), CultureInfo.InvariantCulture);
             else keys.Add(token);
         }
@@ -106,28 +108,36 @@ public static class Host
     static void Controller(string token)
     {
         string[] parts = token.Split(' ', 2);
+        string what = parts[1].Trim();
+        if (parts[0] == "head")
+        {
+            Pose(Camera.main.transform, what);
+            return;
+        }
         int index = parts[0] == "left" ? 0 : 1;
         if (index >= controllers.Count) return;
         SteamVR_TrackedController c = controllers[index];
-        string what = parts[1].Trim();
         if (what == "grip") c.gripped = true;
         else if (what == "trigger") c.triggerPressed = true;
         else if (what == "menu") c.menuPressed = true;
         else if (what == "pad") c.padPressed = true;
-        else if (what.Contains('='))
-        {
-            // The hand's pose for this frame: pad_x, an offset from its place (x, y, z) or a turn
-            // (yaw, pitch) in degrees.
-            string key = what.Substring(0, what.IndexOf('='));
-            float value = float.Parse(what.Substring(key.Length + 1), CultureInfo.InvariantCulture);
-            Transform t = c.transform;
-            if (key == "pad_x") c.pad_x = value;
-            else if (key == "x") t.localPosition += new Vector3(value, 0f, 0f);
-            else if (key == "y") t.localPosition += new Vector3(0f, value, 0f);
-            else if (key == "z") t.localPosition += new Vector3(0f, 0f, value);
-            else if (key == "yaw") t.localRotation = t.localRotation * Quaternion.Euler(0f, value, 0f);
-            else if (key == "pitch") t.localRotation = t.localRotation * Quaternion.Euler(value, 0f, 0f);
-        }
+        else if (what.StartsWith("pad_x=")) c.pad_x = float.Parse(what.Substring(6), CultureInfo.InvariantCulture);
+        else Pose(c.transform, what);
+    }
+
+    // A hand's or the headset's pose for this frame: an offset from its place (x, y, z) or a turn
+    // (yaw, pitch) in degrees.
+    static void Pose(Transform t, string what)
+    {
+        int eq = what.IndexOf('=');
+        if (eq < 0) return;
+        string key = what.Substring(0, eq);
+        float value = float.Parse(what.Substring(eq + 1), CultureInfo.InvariantCulture);
+        if (key == "x") t.localPosition += new Vector3(value, 0f, 0f);
+        else if (key == "y") t.localPosition += new Vector3(0f, value, 0f);
+        else if (key == "z") t.localPosition += new Vector3(0f, 0f, value);
+        else if (key == "yaw") t.localRotation = t.localRotation * Quaternion.Euler(0f, value, 0f);
+        else if (key == "pitch") t.localRotation = t.localRotation * Quaternion.Euler(value, 0f, 0f);
     }
 
     static void Each(string method)
@@ -167,6 +177,16 @@ public static class Scenes
 {
     static Texture2D Blank(int width, int height) => new Texture2D(width, height, TextureFormat.RGBA32, false);
 
+    // A mask that keeps every pixel of the data's picture.
+    static Texture2D White(int width, int height)
+    {
+        Texture2D mask = Blank(width, height);
+        Color[] white = new Color[width * height];
+        Array.Fill(white, Color.white);
+        mask.SetPixels(white);
+        return mask;
+    }
+
     static GameObject Child(string name, GameObject parent)
     {
         GameObject g = new GameObject(name);
@@ -179,6 +199,8 @@ public static class Scenes
         GameObject rig = new GameObject(name);
         GameObject camera = Child("Camera (eye)", rig);
         camera.tag = "MainCamera";
+        // The headset, when present, at a standing head height.
+        if (XRDevice.isPresent) camera.transform.localPosition = new Vector3(0f, 1.7f, 0f);
         camera.AddComponent<Camera>();
         Child("Camera (ears)", camera);
         return rig;
@@ -206,7 +228,7 @@ public static class Scenes
         GameObject rig = Rig("Camera Rig");
         TN_Menu menu = rig.AddComponent<TN_Menu>();
         MENURES res = rig.AddComponent<MENURES>();
-        res.TEX_logo_mask = Blank(640, 512);
+        res.TEX_logo_mask = White(640, 512);
         res.TEX_SET_Menue = Blank(512, 512);
         res.TEX_RSB_Menue = Blank(512, 512);
         res.TEX_HELP_1 = Blank(512, 512);
@@ -222,7 +244,7 @@ public static class Scenes
     public static List<MonoBehaviour> Game(List<SteamVR_TrackedController> controllers)
     {
         RES res = Script<RES>();
-        res.hlmtx_mask = Blank(640, 400);
+        res.hlmtx_mask = White(640, 400);
         res.Sternenhimmel = Blank(512, 512);
         Enemies enemies = Script<Enemies>();
         Weather weather = Script<Weather>();

@@ -51,6 +51,7 @@ public class MenuTests
         Assert.Equal(MENURES.ALL_RES[9], TN_Menu.SOUND_RES);
         Assert.Equal(MENURES.ALL_RES[10], TN_Menu.OBJ_RES);
         Assert.Equal(MENURES.ALL_MISSIONS[0], TN_Menu.MISSION);
+        Assert.Contains(Run.Get<Color32[]>(Menu, "TEX_title_orig"), c => c.a == 255);   // the title shows through the mask
     }
 
     [Fact]

@@ -50,6 +50,12 @@ public class VrTests
         Assert.Equal(Host.GameScene, Host.Scene);
         Assert.Equal(0.3f, TN_Menu.hmd_offset);
         Assert.Equal(0.5f, PlayerMovement.hi_add_devel, 5);
+        // Landed, the headset stands at head height above the rig; it turns the view.
+        Transform rig = GameObject.Find("[CameraRig]").transform;
+        for (int i = 0; i < 20; i++) Host.Frame("");
+        Assert.Equal(1.7f, Camera.main.transform.position.y - rig.position.y, 3);
+        Host.Frame("head yaw=90");
+        Assert.Equal(1f, Vector3.Dot(Camera.main.transform.forward, rig.right), 3);
 
         Transform right = GameObject.Find("Controller right").transform;
         Host.Frame("right yaw=10,right trigger");
@@ -57,6 +63,7 @@ public class VrTests
         Vector3[] beam = GameObject.Find("GO_SpielerSchuss").GetComponent<MeshFilter>().mesh.vertices;
         Vector3 arm = GameObject.Find("GO_arm_rechts").transform.forward;
         Assert.True(Vector3.Dot((beam[1] - beam[0]).normalized, arm) > 0.999f);
+        Assert.True((beam[1] - beam[0]).magnitude > 10f);
 
         // The left elbow keeps its own last place when the hand is out of reach.
         Transform elbow = GameObject.Find("GO_arm_oben_links").transform;

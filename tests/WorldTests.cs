@@ -93,6 +93,7 @@ public class WorldTests
             Is(Rgb(p), Rgb(RES.helm_tex[0][i]));
         }
         Assert.Equal((320, 400), (RES.hlmtx_tex_sx[0], RES.hlmtx_tex_sy[0]));
+        Assert.Contains(RES.hlmtx_orig, c => c.a == 1f);   // the overlay shows through the mask
 
         // Fonts: rows, and the x-offset table at +72 (64 bytes on when +36 is 0).
         for (int k = 0; k < 9; k++)
@@ -150,6 +151,9 @@ public class WorldTests
         Color32 mip = atlas.GetPixels32(1)[100 + 1024 * 50];
         Assert.Equal((level0[200 + 2048 * 100].g + level0[201 + 2048 * 100].g + level0[200 + 2048 * 101].g + level0[201 + 2048 * 101].g) / 4, mip.g);
         for (int l = 8; l <= 10; l++) Assert.All(atlas.GetPixels32(l), c => Assert.Equal(new Color32(100, 100, 100, 255), c));
+        // The first crossing overlay (chunk 1164) stamped into the middle of each slot of the right half.
+        int cross = Array.IndexOf(RES.obj_tex_chunkid, 1164);
+        Assert.Equal(Rgb(RES.obj_tex[cross][32 + 64 * 32]), Rgb(level0[1024 + 3 * 128 + 64 + 2048 * (5 * 128 + 64)]));
 
         // Water: the next of the 64 frames every second LateUpdate, and the sky offset.
         Color32[][] frames = Run.Get<Color32[][]>(typeof(PrepareTerrain), "WasserAllConverted");
@@ -268,9 +272,8 @@ public class WorldTests
     public void Export_writes_the_terrain_and_tree_atlases_as_png()
     {
         Run.Folder();
-        TN_Menu.Export_Textures = true;
-        Host.Start(false);
-        Host.Frame("return");
+        Console.SetIn(new StringReader("return"));
+        Assert.Equal(0, Host.Main(new[] { "--export" }));
         Assert.True(((Texture2D)Material("GO_chunk_A_00").mainTexture).GetPixels32().SequenceEqual(Png("export_Terrain_0.png")));
         Assert.True(((Texture2D)Material("GO_treesD_00").mainTexture).GetPixels32().SequenceEqual(Png("export_Trees_MISS00.png")));
         Assert.Equal(0, Host.Exceptions);

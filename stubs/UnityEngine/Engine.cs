@@ -1,6 +1,6 @@
-// Stand-in for the engine's input, time, screen, application, audio, particle and scene API.
-// No sound output: clips keep their data. The start (Player) sets the input, steps the time and
-// swaps the scenes.
+// Stand-in for the engine's input, time, screen, application, audio, particle, scene, XR, UI and
+// EventSystems API. No sound output: clips keep their data. The start (Player) sets the input,
+// steps the time and swaps the scenes.
 using System;
 using System.Collections.Generic;
 

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
+    public enum HideFlags { None = 0, HideAndDontSave }
 
     public class Object
     {
@@ -30,7 +30,7 @@ namespace UnityEngine
 
         internal string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
+        public GameObject() : this("GameObject") { }
 
         public GameObject(string name)
         {
@@ -142,7 +142,8 @@ namespace UnityEngine
             get => rotation * Vector3.forward;
             set
             {
-                if (value.sqrMagnitude < 1e-10f) { Debug.Log("Look rotation viewing vector is zero"); return; }
+                // A zero direction keeps the rotation.
+                if (value.sqrMagnitude < 1e-10f) return;
                 rotation = Quaternion.LookRotation(value);
             }
         }
