@@ -1712,8 +1712,8 @@ public class PlayerMovement: MonoBehaviour {
               }
             }
           }
-          // Any jump input marks the player as airborne, even when no energy was spent.
-          sprung = 1;
+          // Only a paid take-off (or a flight under way) marks the player as airborne.
+          if (hioffset > 0f) {sprung = 1;}
         }
       }
 
@@ -2158,11 +2158,10 @@ public class PlayerMovement: MonoBehaviour {
             zzz = (int) z;
             xx = (int) x;
             zz = (int) z;
-            // The tile map covers grid cells 256..767 on each axis, stored 512 wide. This index is
-            // only valid while test_pos stays inside that band; a beam leaving it indexes outside
-            // the map.
+            // The tile map covers grid cells 256..767 on each axis, stored 512 wide; a step
+            // outside that band has no trees.
             ij = zzz-256 + ((xxx-256)*512);
-            if (RES.tile_map_tex [  ij ] < 255) {
+            if ((xxx >= 256) && (xxx <= 767) && (zzz >= 256) && (zzz <= 767) && (RES.tile_map_tex [  ij ] < 255)) {
               float dx = RES.tile_map_pos [  ij  ].x - test_pos.x;
               float dz = RES.tile_map_pos [  ij  ].z - test_pos.z;
               // The distance is measured to the tree's vertical centre (base y plus half its

@@ -364,6 +364,35 @@ public class PlayerTests
         Assert.Equal(0, Host.Exceptions);
     }
 
+    // The beam looks for trees only on the tree map (cells 256..767): toward the map's edge it is
+    // still drawn, past the edge, and throws nothing.
+    [Fact]
+    public void A_beam_toward_the_edge_of_the_map_is_drawn_past_it()
+    {
+        Start();
+        PlayerMovement.MY_RIG.transform.position = new Vector3(4560f, PrepareTerrain.READ_HIGH(4560f, 2736f) + 2f, 2736f);
+        Host.Frame("");
+        Face(Camera.main.transform.position + new Vector3(100f, 0f, 0f), "mouse 0");
+        Assert.True(GameObject.Find("GO_SpielerSchuss").GetComponent<MeshFilter>().mesh.vertices[1].x > 4608f);
+        Assert.Equal(0, Host.Exceptions);
+    }
+
+    // A take-off costs 10 energy: a press with less leaves the player on the ground, also where
+    // the ground is lower than at the last take-off.
+    [Fact]
+    public void A_jump_press_without_the_energy_for_a_take_off_stays_on_the_ground()
+    {
+        Start(43, 0);   // energy and fuel limited
+        float dropped = Ground;
+        Vector3[] around = { Rig + new Vector3(40f, 0f, 0f), Rig - new Vector3(40f, 0f, 0f), Rig + new Vector3(0f, 0f, 40f), Rig - new Vector3(0f, 0f, 40f) };
+        Walk(around.OrderBy(p => PrepareTerrain.READ_HIGH(p.x, p.z)).First(), 30);
+        Assert.True(Ground < dropped - 0.1f);
+        PlayerMovement.PlayerWeaponEnergy = 5f;
+        Host.Frame("space");
+        Assert.Equal(Ground + 2f, Rig.y, 3);
+        Assert.Equal(0, Host.Exceptions);
+    }
+
     // `t` takes the next living enemy after the focus within 60 degrees of the view: within weapon
     // range when one there is that close, else within 360; none gives -1; past 360 the focus drops.
     [Fact]
