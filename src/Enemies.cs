@@ -4,10 +4,17 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// Builds the enemies and the static objects from the mission objects in Awake (after RES). An
 /// AI-controlled object is an enemy (a camera-facing sprite), every other one a static box of one
-/// terrain cell. Update hides the explosion again and ends the mission: all enemies destroyed, or
-/// escape; when the end screen is over, the menu scene is loaded.
+/// terrain cell. Update hides the explosion again, lets the enemies in range fire at the player and
+/// ends the mission: all enemies destroyed, aborted (escape, joystick button 7, the left trigger
+/// above the head) or the player's health at 0; when the end screen is over, the menu scene is
+/// loaded.
 /// </summary>
 public class Enemies : MonoBehaviour {
+	// Gegnerfeuer: Reichweite in m, Sekunden zwischen zwei Schuessen, Schaden je Treffer
+	const float FIRE_RANGE = 60f;
+	const float FIRE_INTERVAL = 1f;
+	const float FIRE_DAMAGE = 5f;
+
 	public static int Enemy_number;
 	public static Vector3[] Enemy_pos;
 	public static float[] Enemy_health;
@@ -25,6 +32,7 @@ public class Enemies : MonoBehaviour {
 	public static byte[] OBJ_POS_MAP;
 	public static byte[] OBJ_POS_MAK;
 
+	private static float[] Enemy_next_shot;
 	private static GameObject GO_explosion;
 	private static float explosion_end;
 
@@ -44,6 +52,7 @@ public class Enemies : MonoBehaviour {
 		Enemy_Dist = new float[Enemy_number];
 		Enemy_Angle = new float[Enemy_number];
 		GO_enemy = new GameObject[Enemy_number];
+		Enemy_next_shot = new float[Enemy_number];
 		Enemy_Bucket = new Vector2[Enemy_number];
 		Enemy_Buckets_used = 0;
 		Enemy_Focus_id = -1;
@@ -73,6 +82,8 @@ public class Enemies : MonoBehaviour {
 				Enemy_pos[k] = new Vector3(x, PrepareTerrain.READ_HIGH(x, z), z);
 				Enemy_health[k] = RES.MISS_OBJ_health[i];
 				Enemy_type[k] = RES.MISS_OBJ_class_sub[i];
+				// erster Schuss nach einer Pause: Enemy_Dist kommt erst mit dem ersten Frame
+				Enemy_next_shot[k] = Time.time + FIRE_INTERVAL;
 				GO_enemy[k] = new GameObject("GO_enemy_" + k);
 				GO_enemy[k].AddComponent(typeof(MeshFilter));
 				GO_enemy[k].GetComponent<MeshFilter>().mesh = quad;
@@ -134,17 +145,31 @@ public class Enemies : MonoBehaviour {
 	void Update() {
 		int i, alive = 0;
 		if (Time.time > explosion_end) GO_explosion.SetActive(false);
-		// Missionsende: kein Gegner mehr am Leben (1) oder Abbruch mit Escape (0)
+		// Missionsende: kein Gegner mehr am Leben (1), Abbruch (0) oder keine Gesundheit mehr (2)
 		if (!HUDMapDisplay.endscreen) {
 			for (i = 0; i < Enemy_number; i++) {
-				if (Enemy_health[i] >= 1f) alive++;
+				if (Enemy_health[i] >= 1f) {
+					alive++;
+					// Enemy_Dist ist quadratisch
+					if (!TN_Menu.Clueless_Enemies && Enemy_Dist[i] < FIRE_RANGE * FIRE_RANGE && Time.time > Enemy_next_shot[i]) {
+						Enemy_next_shot[i] = Time.time + FIRE_INTERVAL;
+						PlayerMovement.PlayerHealth -= FIRE_DAMAGE;
+						HUDMapDisplay.Start_HUD_Grizzle();
+					}
+				}
 			}
 			if (alive == 0) {
 				HUDMapDisplay.escape_mode = 1;
 				HUDMapDisplay.endscreen = true;
 			}
-			if (Input.GetKeyDown("escape")) {
+			if (Input.GetKeyDown("escape") || (PlayerMovement.xbox_contr && Input.GetKeyDown("joystick button 7"))
+				|| (PlayerMovement.contr_left && PlayerMovement.VR_contr_left.triggerPressed
+					&& PlayerMovement.controller_left.transform.position.y > Camera.main.transform.position.y)) {
 				HUDMapDisplay.escape_mode = 0;
+				HUDMapDisplay.endscreen = true;
+			}
+			if (PlayerMovement.PlayerHealth <= 0f) {
+				HUDMapDisplay.escape_mode = 2;
 				HUDMapDisplay.endscreen = true;
 			}
 		}

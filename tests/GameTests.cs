@@ -52,6 +52,39 @@ public class GameTests
         UntilMenu();
         Assert.Equal(1, Total(14));
         Assert.Equal(2, Total(15));
+
+        Host.Frame("return");
+        Host.Frame("joystick button 7");
+        Host.Frame("");
+        Assert.Equal(0, HUDMapDisplay.escape_mode);
+        UntilMenu();
+        Assert.Equal(3, Total(15));
+        Assert.Equal(0, Host.Exceptions);
+    }
+
+    // Mission 5's enemies stand in range of the drop point: each hit takes health and shows the
+    // helmet's hit noise, until the mission fails and the menu counts the death. Clueless enemies
+    // hold their fire.
+    [Fact]
+    public void Enemies_in_range_fire_until_the_player_dies_unless_they_are_clueless()
+    {
+        foreach (byte clueless in new byte[] { 1, 0 })
+        {
+            Run.Folder();
+            File.WriteAllBytes("UNIVTNSettings.uts", "UNIVTNSE"u8.ToArray().Concat(new byte[] { 32 + 15, clueless }).ToArray());
+            Host.Start(false);
+            Host.Frame("space");
+            Host.Frame("");
+            Host.Frame("return");
+            for (int i = 0; i < 150; i++) Host.Frame("");
+            Assert.Equal(clueless == 1, PlayerMovement.PlayerHealth == 100f);
+            Assert.Equal(clueless == 1, GameObject.Find("GO_HUDGRIZZLE") == null);
+        }
+        for (int i = 0; i < 2000 && !HUDMapDisplay.endscreen_visible; i++) Host.Frame("");
+        Assert.Equal(2, HUDMapDisplay.escape_mode);
+        Assert.Equal(1, TN_Menu.PlayerDeaths);
+        UntilMenu();
+        Assert.Equal(1, Total(13));
         Assert.Equal(0, Host.Exceptions);
     }
 }

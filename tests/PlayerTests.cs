@@ -364,6 +364,39 @@ public class PlayerTests
         Assert.Equal(0, Host.Exceptions);
     }
 
+    // Mission 0's enemies stand at their cells on the ground, turned to the camera wherever it
+    // goes; a killed one hides, and the explosion shows at it for about a second.
+    [Fact]
+    public void Enemies_stand_as_sprites_facing_the_camera_and_a_killed_one_explodes()
+    {
+        Start();
+        (int a, int b)[] cells = { (8, 6), (-25, 30), (-28, 34), (35, -30) };   // from the drop point, cell 256 + 256
+        for (int turn = 0; turn < 2; turn++)
+        {
+            for (int k = 0; k < 4; k++)
+            {
+                Transform sprite = Enemies.GO_enemy[k].transform;
+                float x = 6f * (512 + cells[k].b), z = 6f * (512 + cells[k].a);
+                Assert.Equal(new Vector3(x, PrepareTerrain.READ_HIGH(x, z), z), sprite.position);
+                Assert.NotNull(sprite.GetComponent<BillboardSprite>());
+                Vector3 away = sprite.position - Camera.main.transform.position;
+                away.y = 0f;
+                Assert.True(Vector3.Dot(sprite.forward, away.normalized) > 0.9999f);
+            }
+            Frames("Vertical=1,Mouse X=0.5", 30);
+        }
+        Face(Up(Enemies.Enemy_pos[0], 1.8f));
+        Until(() => Enemies.Enemy_health[0] < 1f, "mouse 0");
+        Assert.False(Enemies.GO_enemy[0].activeSelf);
+        Transform explosion = GameObject.Find("GO_explosion").transform;
+        Assert.Equal(Enemies.Enemy_pos[0], explosion.position);
+        Frames("", 45);
+        Assert.True(explosion.gameObject.activeSelf);
+        Frames("", 10);
+        Assert.False(explosion.gameObject.activeSelf);
+        Assert.Equal(0, Host.Exceptions);
+    }
+
     // The beam looks for trees only on the tree map (cells 256..767): toward the map's edge it is
     // still drawn, past the edge, and throws nothing.
     [Fact]

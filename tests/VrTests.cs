@@ -81,6 +81,12 @@ public class VrTests
         Assert.False(HUDMapDisplay.MAP_is_visible);
         Host.Frame("right pad");
         Assert.True(HUDMapDisplay.MAP_is_visible);
+
+        // The left trigger above the head aborts the mission.
+        Assert.False(HUDMapDisplay.endscreen);
+        Host.Frame("left trigger,left y=0.6");
+        Assert.True(HUDMapDisplay.endscreen);
+        Assert.Equal(0, HUDMapDisplay.escape_mode);
         Assert.Equal(0, Host.Exceptions);
     }
 }
