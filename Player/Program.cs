@@ -210,7 +210,7 @@ public static class Scenes
     public static Vector3 ControllerOffset(SteamVR_TrackedController c) =>
         new Vector3(c.name.EndsWith("left") ? -0.25f : 0.25f, -0.4f, 0.4f);
 
-    static void Controllers(string prefix, GameObject rig, List<SteamVR_TrackedController> controllers)
+    static void Controllers(string prefix, List<SteamVR_TrackedController> controllers)
     {
         if (!XRDevice.isPresent) return;
         GameObject camera = Camera.main.gameObject;
@@ -234,7 +234,7 @@ public static class Scenes
         res.TEX_HELP_1 = Blank(512, 512);
         res.TEX_HELP_2 = Blank(512, 512);
         res.TEX_HELP_3 = Blank(512, 512);
-        Controllers("Menue Controller ", rig, controllers);
+        Controllers("Menue Controller ", controllers);
         return new List<MonoBehaviour> { menu, res };
     }
 
@@ -267,7 +267,7 @@ public static class Scenes
         player.laser_tex_rot = Blank(64, 64);
         player.laser_tex_blau = Blank(64, 64);
         player.tn_rain = AudioClip.Create("tn_rain", 22050, 1, 22050, false);
-        Controllers("Controller ", rig, controllers);
+        Controllers("Controller ", controllers);
 
         HUDMapDisplay hud = Script<HUDMapDisplay>();
         hud.HELMHEALTH_TEX = Blank(512, 512);
