@@ -224,10 +224,9 @@ public class PrepareTrees : MonoBehaviour
                             pos.y = (1.0f - wz) * ((1 - wx) * b8 + wx * b9) + wz * ((1 - wx) * b7 + wx * b6);
                             RES.tile_map_pos[m].y = pos.y;
                             RES.tile_map_index[m] = j;
-                            // Darker ground shadow picks a darker atlas column: shadow 0 gives
-                            // column 0, shadow 255 gives column 8, which lies past the seven
-                            // shaded copies.
-                            v8 = (255 - RES.terrain_shadow[k]) / 31;
+                            // Darker ground shadow picks a darker atlas column: shadow 255 gives
+                            // column 0, and shadow 38 or less the darkest shaded copy, column 7.
+                            v8 = (255 - RES.terrain_shadow[k]) / 31; if (v8 > 7) { v8 = 7; }
                             float tmp0 = 80.0f;
                             float tmp1 = tmp0 / 2;
 

@@ -195,6 +195,21 @@ public class WorldTests
         for (int b = 0; b < 64; b++) Assert.Equal(8 * trees[b], blocks[b]?.Length ?? 0);
         Assert.Same(PrepareTrees.ME_treesD[0], GameObject.Find("GO_treesD_00").GetComponent<MeshFilter>().mesh);
         Assert.Equal(0, Host.Exceptions);
+
+        // Computed shading at sun angle 0 from -x -y: each tree takes the atlas column of its
+        // ground's shade, and trees on ground darker than 8 the darkest one, 7.
+        Start(new byte[] { 32 + 0, 1, 32 + 1, 7, 32 + 2, 0 });
+        int dark = 0;
+        for (int m = 0; m < 512 * 512; m++)
+        {
+            if (RES.tile_map_tex[m] == 255) continue;
+            int shadow = RES.terrain_shadow[256 + m % 512 + 1025 * (256 + m / 512)];
+            if (shadow < 8) dark++;
+            Vector2 uv = PrepareTrees.ME_treeD_UV[m % 512 / 64 + 8 * (m / 512 / 64)][8 * RES.tile_map_index[m]];
+            Assert.Equal(0.00125f + Math.Min((255 - shadow) / 31, 7) * 0.125f, uv.x, 5);
+        }
+        Assert.True(dark > 0);
+        Assert.Equal(0, Host.Exceptions);
     }
 
     [Fact]
