@@ -557,7 +557,7 @@ public class RES : MonoBehaviour {
 				if (yt < 0)
 					yt = extract_bitmap_sizey - 1;
 				int yd = y + 1;
-				if (yd == extract_bitmap_sizex)
+				if (yd == extract_bitmap_sizey)
 					yd = 0;
 			
 			
@@ -666,7 +666,7 @@ public class RES : MonoBehaviour {
 				if (yt < 0)
 					yt = extract_bitmap_sizey - 1;
 				int yd = y + 1;
-				if (yd == extract_bitmap_sizex)
+				if (yd == extract_bitmap_sizey)
 					yd = 0;
 
 
@@ -741,7 +741,7 @@ public class RES : MonoBehaviour {
 				if (yt < 0)
 					yt = extract_bitmap_sizey - 1;
 				int yd = y + 1;
-				if (yd == extract_bitmap_sizex)
+				if (yd == extract_bitmap_sizey)
 					yd = 0;
 
 
@@ -846,7 +846,7 @@ public class RES : MonoBehaviour {
 				if (yt < 0)
 					yt = extract_bitmap_sizey - 1;
 				int yd = y + 1;
-				if (yd == extract_bitmap_sizex)
+				if (yd == extract_bitmap_sizey)
 					yd = 0;
 				
 
@@ -911,7 +911,7 @@ public class RES : MonoBehaviour {
 				if (yt < 0)
 					yt = extract_bitmap_sizey - 1;
 				int yd = y + 1;
-				if (yd == extract_bitmap_sizex)
+				if (yd == extract_bitmap_sizey)
 					yd = 0;
 				
 
@@ -976,7 +976,7 @@ public class RES : MonoBehaviour {
 				if (yt < 0)
 					yt = extract_bitmap_sizey - 1;
 				int yd = y + 1;
-				if (yd == extract_bitmap_sizex)
+				if (yd == extract_bitmap_sizey)
 					yd = 0;
 
 
