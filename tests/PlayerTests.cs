@@ -7,8 +7,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Player, weapons and HUD (jobs 18-26): each job played from the start through Player's scenes,
-// then the rules they rest on.
+// Player, weapons and HUD, each played from the start through Player's scenes, then the rules
+// they rest on.
 public class PlayerTests
 {
     static Vector3 Rig => PlayerMovement.MY_RIG.transform.position;
@@ -305,7 +305,7 @@ public class PlayerTests
         Assert.Equal(0, Host.Exceptions);
     }
 
-    // Rules the jobs rest on.
+    // Rules the play above rests on.
 
     // The slope factor of a walk axis on a ramp rising `rise` per 6-unit cell along x, probed one
     // frame step ahead: uphill 1/(1+slope) squared, downhill 1-slope up to 1.5, 1 on concrete, 0.5

@@ -7,7 +7,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Game world jobs 12-17 as the program runs them, then the rules they rest on.
+// The game world as the program runs it, then the rules they rest on.
 public class WorldTests
 {
     // Starts the menu with these settings-file pairs (index, value), moves to the next mission
