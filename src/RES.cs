@@ -184,7 +184,7 @@ public class RES : MonoBehaviour {
 	{
 		float frac = res[offset] | (res[offset+1] << 8);
 		int   inte = res[offset+2] | (res[offset+3] << 8);
-		return (float) inte + (float) frac / 65536.0f;
+		return (float) inte + frac / 65536.0f;
 	}
 
 	void get_info_small(int x, int y)
@@ -1298,15 +1298,13 @@ public class RES : MonoBehaviour {
 	}
 
 
-	Color32[] extract_dirbitmap(int off_in, ref byte[] res, int num_in)
+	Color32[] extract_dirbitmap(int off_in, ref byte[] res, int num)
 	{
 		int status;
 		int bitmapform;
 		int sx;
 		int sy;
 		int anzahl;
-		
-		int num = num_in;
 		
 		int adr, adr_r, zaehl;
 		int adr_ref, w, d;
@@ -1499,11 +1497,11 @@ public class RES : MonoBehaviour {
 		
 		idx_max = 0;
 
-		int bla = ptr;
+		int chunk_adr = ptr;
 		int entry;
 		for (int i = 0; i < num; i++)
 		{
-			chunkpos[i] = bla;
+			chunkpos[i] = chunk_adr;
 			// Directory entries are 10 bytes: id at +0, type at +5, 24-bit length at +6 and a flag
 			// at +9. Chunks follow one another from ptr.
 			entry = fu_start + 6 + i * 10;
@@ -1516,18 +1514,18 @@ public class RES : MonoBehaviour {
 
 			// in Indextabelle eintragen
 			idx_cid[idx_max] = chunkid[i];
-			idx_adr[idx_max] = bla;
+			idx_adr[idx_max] = chunk_adr;
 			idx_typ[idx_max] = chunktyp[i];
 			idx_con[idx_max] = chunkcon[i];
 			idx_len[idx_max] = wert3;
 			idx_num[idx_max] = 0;
 			idx_max++;
 			
-			bla += wert3;
+			chunk_adr += wert3;
 			// und zum naechsten Chunk schreiten und padden
-			if ((bla & 3) > 0)
+			if ((chunk_adr & 3) > 0)
 			{
-				bla = (bla & 0x0ffffffc) + 4;
+				chunk_adr = (chunk_adr & 0x0ffffffc) + 4;
 			}
 		}
 
@@ -1637,7 +1635,7 @@ public class RES : MonoBehaviour {
 	{
 		string sky = "DATA/";
 		string planet = "DATA/";
-		string miss = "DATA/";
+		string planet_res_file = "DATA/";
 		int   o;
 		int   p;
 		int   i;
@@ -1736,8 +1734,8 @@ public class RES : MonoBehaviour {
 					for (count = 0; count < wert1 && sky[count] != '.'; count++);
 					count --;
 					
-					for (int bla = 0; bla < count; bla++)
-						svert += sky[bla];
+					for (int ci = 0; ci < count; ci++)
+						svert += sky[ci];
 					svert += ".";
 					svert += "R";
 					svert += "E";
@@ -2011,12 +2009,12 @@ public class RES : MonoBehaviour {
 			j = 0;
 			while (map[i+j] != 0)
 			{
-				miss += (char)map[i+j];
+				planet_res_file += (char)map[i+j];
 				j++;
 			}
-			miss = miss.ToUpper();
+			planet_res_file = planet_res_file.ToUpper();
 
-			using (BinaryReader planetReader = new BinaryReader(File.Open(data_file(miss), FileMode.Open, FileAccess.Read)))
+			using (BinaryReader planetReader = new BinaryReader(File.Open(data_file(planet_res_file), FileMode.Open, FileAccess.Read)))
 			{
 				resplanet = new byte[planetReader.BaseStream.Length];
 				planetReader.Read(resplanet, 0, (int)planetReader.BaseStream.Length);
@@ -2134,7 +2132,7 @@ public class RES : MonoBehaviour {
 			terrain_blasted     = new byte[1025*1025];
 			terrain_shadow      = new byte[1025*1025];
 
-			float daifug = -10000;
+			float border_max_high = -10000;
 
 			for (j = 1020; j < 1025; j++)
 			{
@@ -2142,11 +2140,11 @@ public class RES : MonoBehaviour {
 				{
 					// The last five rows and columns of the 1025 grid lie past the final 4x4
 					// block. They are filled from the coarse grid at i/4, j/4 first, so the block
-					// loops below always read defined corners. daifug collects the highest of
-					// these heights.
+					// loops below always read defined corners. border_max_high collects the
+					// highest of these heights.
 					get_info_small (i/4, j/4);
-					if (daifug < map_high)
-						daifug = map_high;
+					if (border_max_high < map_high)
+						border_max_high = map_high;
 					k = i + j*1025;
 					terrain_high[k] = map_high;
 					terrain_tex[k] = map_tex;
@@ -2498,8 +2496,7 @@ public class RES : MonoBehaviour {
 								}
 								else
 								{
-									int hmb = heightline0 + heightline1*1025;
-									height = terrain_high[hmb];
+									height = terrain_high[heightline0 + heightline1*1025];
 									
 									if (shade < height)
 									{
@@ -2871,8 +2868,7 @@ public class RES : MonoBehaviour {
 					float dif = posx - pos0;
 					Color from = hlmtx_tex[0][pos0+j*320];
 					Color to = hlmtx_tex[0][pos1+j*320];
-					Color res = to*dif+from*(1.0f-dif);
-					hlmtx_orig[j*512+i] = res;
+					hlmtx_orig[j*512+i] = to*dif+from*(1.0f-dif);
 					if (hlmtx_mask.GetPixel(pos0*2, 399-j).r < 0.5f)
 					{
 						hlmtx_orig[j*512+i].r = 0.0f;
@@ -2923,17 +2919,17 @@ public class RES : MonoBehaviour {
 						int g = read_int(idx_adr[i]+76, ref resfont);
 						int h = read_short(idx_adr[i]+80, ref resfont);
 						int y = read_short(idx_adr[i]+82, ref resfont);
-						int abc = 0;
+						int xoff_skip = 0;
 						// If the field at +36 is zero, the character offset table starts 64 bytes
 						// later.
 						if (b == 0)
 						{
-							abc = 64;
+							xoff_skip = 64;
 						}
 
 						for (j = 0; j < 97; j++)
 						{
-							tncharxoff[k, j] = read_short(idx_adr[i]+e+abc+j*2, ref resfont);
+							tncharxoff[k, j] = read_short(idx_adr[i]+e+xoff_skip+j*2, ref resfont);
 						}
 
 						// Format 0 is a 1-bit font with 8 pixels per byte, MSB first. Other
