@@ -209,14 +209,14 @@ public partial class MENURES : MonoBehaviour
         }
 
         // Set Defaults for Sound- and Gamesettings
-        for (i = 0; i < MAX_OBJ_PER_TILESET; i++)
+        for (i = 0; i < 16; i++)
         {
             // Defaults are copied first, so a settings file that lists only some indices still
-            // leaves every entry defined. The loop count is MAX_OBJ_PER_TILESET, so both default
-            // arrays must be at least that long.
+            // leaves every entry defined. The loop count is 16, so both default arrays must be
+            // at least that long.
             GAME_SETTINGS_VALUE[i] = GAME_SETTINGS_DEFAULT_VALUE[i];
         }
-        for(i=0;i< (MAX_OBJ_PER_TILESET); i++)
+        for(i=0;i<16;i++)
         {
             RSB_SETTINGS_VALUE[i] = RSB_SETTINGS_DEFAULT_VALUE[i];
         }
@@ -249,10 +249,9 @@ public partial class MENURES : MonoBehaviour
                     // Indices 0..15 go to GAME_SETTINGS_VALUE at the same index. A pair with an
                     // index outside both ranges is silently ignored.
                     if((gs_idx >= 0) &&(gs_idx <= 15))  GAME_SETTINGS_VALUE[gs_idx] = gs_val;
-                    // Indices from MAX_SOUNDS up to 63 go to RSB_SETTINGS_VALUE at (index -
-                    // MAX_SOUNDS), so both groups share one index space in the file. Example: if
-                    // MAX_SOUNDS were 32, index 35 would set RSB entry 3.
-                    if ((gs_idx >= MAX_SOUNDS) && (gs_idx <= 63)) RSB_SETTINGS_VALUE[gs_idx - MAX_SOUNDS] = gs_val;
+                    // Indices from 32 up to 63 go to RSB_SETTINGS_VALUE at (index - 32), so both
+                    // groups share one index space in the file. Example: index 35 sets RSB entry 3.
+                    if ((gs_idx >= 32) && (gs_idx <= 63)) RSB_SETTINGS_VALUE[gs_idx - 32] = gs_val;
                 }
                 // The loaded values are applied again, because the call after the defaults used
                 // the default values.
@@ -394,14 +393,14 @@ public partial class MENURES : MonoBehaviour
                         tkr = 0;
                         tll = 0;
                         tbl = 0;
-                        // Each texture is a MAX_OBJ_TEX_USED x MAX_OBJ_TEX_USED grid of palette
-                        // indices stored MAX_CHUNKS bytes apart per texture. The three sums add up
+                        // Each texture is a 64 x 64 grid of palette indices stored 4096 bytes
+                        // apart per texture. The three sums add up
                         // the red, green and blue of every cell.
-                        for (ty = 0; ty < MAX_OBJ_TEX_USED; ty++)
+                        for (ty = 0; ty < 64; ty++)
                         {
-                            for (tx = 0; tx < MAX_OBJ_TEX_USED; tx++)
+                            for (tx = 0; tx < 64; tx++)
                             {
-                                idx = resplanet[startch + (MAX_CHUNKS * c) + (ty * MAX_OBJ_TEX_USED) + tx];
+                                idx = resplanet[startch + (4096 * c) + (ty * 64) + tx];
                                 tkr = tkr + texpalette[idx].r;
                                 tll = tll + texpalette[idx].g;
                                 tbl = tbl + texpalette[idx].b;
@@ -410,11 +409,11 @@ public partial class MENURES : MonoBehaviour
                         // Each planet gets its own block of MAX_OBJ_TEX_USED slots, so the terrain
                         // code below can look up a colour as planet * MAX_OBJ_TEX_USED + texture.
                         id = (i * MAX_OBJ_TEX_USED) + c;
-                        // The sums are divided by MAX_CHUNKS to give one average colour per
+                        // The sums are divided by 4096 to give one average colour per
                         // texture. Convert.ToByte throws if a quotient exceeds 255.
-                        texplanetG[id].r = Convert.ToByte(tkr / MAX_CHUNKS);
-                        texplanetG[id].g = Convert.ToByte(tll / MAX_CHUNKS);
-                        texplanetG[id].b = Convert.ToByte(tbl / MAX_CHUNKS);
+                        texplanetG[id].r = Convert.ToByte(tkr / 4096);
+                        texplanetG[id].g = Convert.ToByte(tll / 4096);
+                        texplanetG[id].b = Convert.ToByte(tbl / 4096);
                         texplanetG[id].a = 255;
                     }
                 }
@@ -1172,11 +1171,11 @@ public partial class MENURES : MonoBehaviour
                             tsx = read_short(idx_adr[tx] + 80, ref resfont);
                             tsy = read_short(idx_adr[tx] + 82, ref resfont);
                             tadro = 0;
-                            // When tt is 0, the offset table starts MAX_OBJ_TEX_USED bytes further
-                            // into the chunk.
+                            // When tt is 0, the offset table starts 64 bytes further into the
+                            // chunk.
                             if (tt == 0)
                             {
-                                tadro = MAX_OBJ_TEX_USED;
+                                tadro = 64;
                             }
                             for (tc = 0; tc < 97; tc++)
                             {
@@ -1465,11 +1464,11 @@ public partial class MENURES : MonoBehaviour
             }
             TEX_debugtext_A = new Texture2D(512, 512, TextureFormat.RGBA32, true);
             TEX_debugtext_A.SetPixels32(TEX_debugtext_A_orig);
-            for (int ax = 0; ax < (MAX_OBJ_PER_TILESET); ax++)
+            for (int ax = 0; ax < 16; ax++)
             {
                 // The labels of the game settings are drawn into the texture, 30 pixels apart
                 // starting at y = 42.
-                jprint_border_debugA(MAX_OBJ_PER_TILESET, (42 + (ax * 30)), 6, GAME_SETTINGS[ax], new Color(0.8f, 0.8f, 0.8f), new Color(0.0f, 0.0f, 0.0f));
+                jprint_border_debugA(16, (42 + (ax * 30)), 6, GAME_SETTINGS[ax], new Color(0.8f, 0.8f, 0.8f), new Color(0.0f, 0.0f, 0.0f));
             }
             // Reads the drawn result back into the _orig array, so later redraws of this panel can
             // start from the labelled background.
@@ -1563,9 +1562,9 @@ public partial class MENURES : MonoBehaviour
             TEX_debugtext_B = new Texture2D(512, 512, TextureFormat.RGBA32, true);
             TEX_debugtext_B.SetPixels32(TEX_debugtext_B_orig);
             // Same label layout as the game settings panel, using the RSB names.
-            for (int ax = 0; ax < (MAX_OBJ_PER_TILESET); ax++)
+            for (int ax = 0; ax < 16; ax++)
             {
-                jprint_border_debugB(MAX_OBJ_PER_TILESET, (42 + (ax * 30)), 6, RSB_SETTINGS[ax], new Color(0.8f, 0.8f, 1.0f), new Color(0.0f, 0.0f, 0.0f));
+                jprint_border_debugB(16, (42 + (ax * 30)), 6, RSB_SETTINGS[ax], new Color(0.8f, 0.8f, 1.0f), new Color(0.0f, 0.0f, 0.0f));
             }
             for (ty = 0; ty < 512; ty++)
             {
@@ -1650,45 +1649,45 @@ public partial class MENURES : MonoBehaviour
             ty = ty + 20;
             jprint_border_debugC(ix, ty, 6, "By player:", new Color(0.3f, 0.9f, 0.3f), new Color(0.1f, 0.4f, 0.1f));
             jprint_border_debugC(jx, ty, 6, "Total: " + TN_Menu.Total_TreesDestroyed_Player + " /  In last mission: " + TN_Menu.TreesDestroyed_Player, new Color(0.3f, 0.9f, 0.3f), new Color(0.1f, 0.4f, 0.1f));
-            ty = ty + MAX_OBJ_PER_TILESET;
+            ty = ty + 16;
             jprint_border_debugC(ix, ty, 6, "By enemies:", new Color(0.3f, 0.9f, 0.3f), new Color(0.1f, 0.4f, 0.1f));
             jprint_border_debugC(jx, ty, 6, "Total: " + TN_Menu.Total_TreesDestroyed_Enemies + " /  In last mission: " + TN_Menu.TreesDestroyed_Enemies, new Color(0.3f, 0.9f, 0.3f), new Color(0.1f, 0.4f, 0.1f));
 
-            ty = ty + MAX_OBJ_PER_TILESET;
+            ty = ty + 16;
             ty = ty + 20;
             jprint_border_debugC_pal(ix, ty, 4, "Kills", new Color(1f, 0.7f, 0.7f));
             ty = ty + 20;
             jprint_border_debugC(ix, ty, 6, "Pirate:", new Color(0.9f, 0.3f, 0.3f), new Color(0.4f, 0.1f, 0.1f));
             jprint_border_debugC(jx, ty, 6, "Total: " + TN_Menu.Total_Killed_Pirate + " /  In last mission: " + TN_Menu.Killed_Pirate, new Color(0.9f, 0.3f, 0.3f), new Color(0.4f, 0.1f, 0.1f));
-            ty = ty + MAX_OBJ_PER_TILESET;
+            ty = ty + 16;
             jprint_border_debugC(ix, ty, 6, "Captain:", new Color(0.9f, 0.3f, 0.3f), new Color(0.4f, 0.1f, 0.1f));
             jprint_border_debugC(jx, ty, 6, "Total: " + TN_Menu.Total_Killed_Captain + " /  In last mission: " + TN_Menu.Killed_Captain, new Color(0.9f, 0.3f, 0.3f), new Color(0.4f, 0.1f, 0.1f));
-            ty = ty + MAX_OBJ_PER_TILESET;
+            ty = ty + 16;
             jprint_border_debugC(ix, ty, 6, "Heg.Scout:", new Color(0.9f, 0.3f, 0.3f), new Color(0.4f, 0.1f, 0.1f));
             jprint_border_debugC(jx, ty, 6, "Total: " + TN_Menu.Total_Killed_Hegemony_Scout + " /  In last mission: " + TN_Menu.Killed_Hegemony_Scout, new Color(0.9f, 0.3f, 0.3f), new Color(0.4f, 0.1f, 0.1f));
-            ty = ty + MAX_OBJ_PER_TILESET;
+            ty = ty + 16;
             jprint_border_debugC(ix, ty, 6, "Heg.Normal:", new Color(0.9f, 0.3f, 0.3f), new Color(0.4f, 0.1f, 0.1f));
             jprint_border_debugC(jx, ty, 6, "Total: " + TN_Menu.Total_Killed_Hegemony_Normal + " /  In last mission: " + TN_Menu.Killed_Hegemony_Normal, new Color(0.9f, 0.3f, 0.3f), new Color(0.4f, 0.1f, 0.1f));
-            ty = ty + MAX_OBJ_PER_TILESET;
+            ty = ty + 16;
             jprint_border_debugC(ix, ty, 6, "Heg.Heavy:", new Color(0.9f, 0.3f, 0.3f), new Color(0.4f, 0.1f, 0.1f));
             jprint_border_debugC(jx, ty, 6, "Total: " + TN_Menu.Total_Killed_Hegemony_Heavy + " /  In last mission: " + TN_Menu.Killed_Hegemony_Heavy, new Color(0.9f, 0.3f, 0.3f), new Color(0.4f, 0.1f, 0.1f));
-            ty = ty + MAX_OBJ_PER_TILESET;
+            ty = ty + 16;
             jprint_border_debugC(ix, ty, 6, "Heg.Clone:", new Color(0.9f, 0.3f, 0.3f), new Color(0.4f, 0.1f, 0.1f));
             jprint_border_debugC(jx, ty, 6, "Total: " + TN_Menu.Total_Killed_Hegemony_Clone + " /  In last mission: " + TN_Menu.Killed_Hegemony_Clone, new Color(0.9f, 0.3f, 0.3f), new Color(0.4f, 0.1f, 0.1f));
-            ty = ty + MAX_OBJ_PER_TILESET;
+            ty = ty + 16;
             jprint_border_debugC(ix, ty, 6, "Heg.Clone 2:", new Color(0.9f, 0.3f, 0.3f), new Color(0.4f, 0.1f, 0.1f));
             jprint_border_debugC(jx, ty, 6, "Total: " + TN_Menu.Total_Killed_Hegemony_Clone_Mk2 + " /  In last mission: " + TN_Menu.Killed_Hegemony_Clone_Mk2, new Color(0.9f, 0.3f, 0.3f), new Color(0.4f, 0.1f, 0.1f));
-            ty = ty + MAX_OBJ_PER_TILESET;
+            ty = ty + 16;
             jprint_border_debugC(ix, ty, 6, "Heg.Clone 3:", new Color(0.9f, 0.3f, 0.3f), new Color(0.4f, 0.1f, 0.1f));
             jprint_border_debugC(jx, ty, 6, "Total: " + TN_Menu.Total_Killed_Hegemony_Clone_Mk3 + " /  In last mission: " + TN_Menu.Killed_Hegemony_Clone_Mk3, new Color(0.9f, 0.3f, 0.3f), new Color(0.4f, 0.1f, 0.1f));
-            ty = ty + MAX_OBJ_PER_TILESET;
+            ty = ty + 16;
         
             ty = ty + 20;
             jprint_border_debugC_pal(ix, ty, 4, "Missionstats", new Color(0.7f, 0.7f, 1f));
             ty = ty + 20;
             jprint_border_debugC(ix, ty, 6, "Missions played:", new Color(0.3f, 0.3f, 0.9f), new Color(0.1f, 0.1f, 0.4f));
             jprint_border_debugC(jx, ty, 6, "Total: "+ TN_Menu.Total_MissionsPlayed, new Color(0.3f, 0.3f, 0.9f), new Color(0.1f, 0.1f, 0.4f));
-            ty = ty + MAX_OBJ_PER_TILESET;
+            ty = ty + 16;
             jprint_border_debugC(ix, ty, 6, "Missions won:", new Color(0.3f, 0.3f, 0.9f), new Color(0.1f, 0.1f, 0.4f));
             // MissionsWon is non-zero only when the last mission was won, so only then is the
             // success note added.
@@ -1700,7 +1699,7 @@ public partial class MENURES : MonoBehaviour
             {
                 jprint_border_debugC(jx, ty, 6, "Total: " + TN_Menu.Total_MissionsWon + " /  Last mission was a success!", new Color(0.3f, 0.3f, 0.9f), new Color(0.1f, 0.1f, 0.4f));
             }
-            ty = ty + MAX_OBJ_PER_TILESET;
+            ty = ty + 16;
             jprint_border_debugC(ix, ty, 6, "Missions time:", new Color(0.3f, 0.3f, 0.9f), new Color(0.1f, 0.1f, 0.4f));
             int zh, zm, zs;
             string zms, zss;
@@ -1732,7 +1731,7 @@ public partial class MENURES : MonoBehaviour
             {
                 jprint_border_debugC(jx, ty, 6, "Total: " + azh + ":" + a2m + azm + ":" + a2s + azs + " /  In last mission: "+zh+":"+zms+zm+":"+zss+zs, new Color(0.3f, 0.3f, 0.9f), new Color(0.1f, 0.1f, 0.4f));
             }
-            ty = ty + MAX_OBJ_PER_TILESET;
+            ty = ty + 16;
             jprint_border_debugC(ix, ty, 6, "Player deaths:", new Color(0.3f, 0.3f, 0.9f), new Color(0.1f, 0.1f, 0.4f));
             // Like the wins line, a non-zero PlayerDeaths adds the death note.
             if (TN_Menu.PlayerDeaths == 0)
@@ -1743,7 +1742,7 @@ public partial class MENURES : MonoBehaviour
             {
                 jprint_border_debugC(jx, ty, 6, "Total: " + TN_Menu.Total_PlayerDeaths + " /  Last mission ended by death!", new Color(0.3f, 0.3f, 0.9f), new Color(0.1f, 0.1f, 0.4f));
             }
-            ty = ty + MAX_OBJ_PER_TILESET;
+            ty = ty + 16;
 
 
             TEX_debugtext_C.wrapMode = TextureWrapMode.Clamp;

@@ -899,7 +899,7 @@ public partial class MENURES : MonoBehaviour
 			jprint_border_debugB (472, 8, 1, "rebuild", Color.yellow, Color.black);
 		}
 
-		for (i = 0; i < MAX_OBJ_PER_TILESET; i++) {
+		for (i = 0; i < 16; i++) {
 			jprint_border_debugB(272, 42 + (i * 30), 6, RSB_VALUES_SET_SET[i][RSB_SETTINGS_VALUE[i]], new Color(1f, 1f, 1f), new Color(0f, 0f, 0f));
 		}
 
@@ -969,7 +969,7 @@ public partial class MENURES : MonoBehaviour
 			jprint_border_debugA (0, 8, 1, "display settings ", Color.yellow, Color.black);
 		}
 			
-		for (i = 0; i < MAX_OBJ_PER_TILESET; i++) {
+		for (i = 0; i < 16; i++) {
 			jprint_border_debugA(272, 42 + (i * 30), 6, GAME_VALUES_SET_SET[i][GAME_SETTINGS_VALUE[i]], new Color(1f, 1f, 1f), new Color(0f, 0f, 0f));
 		}
 
@@ -998,7 +998,7 @@ public partial class MENURES : MonoBehaviour
 				fps_count = 0;
 				fps_add = 0f;
 			}
-			jprint_border_debugA (464, MAX_OBJ_PER_TILESET, 6, "FPS: " + fps_last.ToString (), Color.white, Color.black);
+			jprint_border_debugA (464, 16, 6, "FPS: " + fps_last.ToString (), Color.white, Color.black);
 		}
 
 		TEX_debugtext_A.Apply (true);

@@ -20,14 +20,14 @@ public partial class MENURES : MonoBehaviour {
             writer.Write('N');
             writer.Write('S');
             writer.Write('E');
-            for (int i = 0; i < MAX_OBJ_PER_TILESET; i++) {
+            for (int i = 0; i < 16; i++) {
                 writer.Write((byte)i);
                 // The byte cast keeps only the low eight bits, so 300 is stored as 44.
                 writer.Write((byte)GAME_SETTINGS_VALUE[i]);
             }
-            for (int i = 0; i < MAX_OBJ_PER_TILESET; i++) {
-                // Audio indices are offset by MAX_SOUNDS and wrap above 255.
-                writer.Write((byte)(MAX_SOUNDS + i));
+            for (int i = 0; i < 16; i++) {
+                // Ids 32..47 keep the second block separate from ids 0..15.
+                writer.Write((byte)(32 + i));
                 writer.Write((byte)RSB_SETTINGS_VALUE[i]);
             }
         }

@@ -500,8 +500,8 @@ public partial class MENURES : MonoBehaviour {
     // gets a non-empty bitmap. The reported size changes to 16x16 to match.
     if (plu == 0)
     {
-      x = MAX_OBJ_PER_TILESET;
-      y = MAX_OBJ_PER_TILESET;
+      x = 16;
+      y = 16;
       bitmap = new Color32[x * y];  // bitmap.length must not be 0 because planes will turn black...
       for (j = 0; j < y; j++)
       {
@@ -761,8 +761,8 @@ public partial class MENURES : MonoBehaviour {
 
     if (plu == 0)
     {
-      x = MAX_OBJ_PER_TILESET;
-      y = MAX_OBJ_PER_TILESET;
+      x = 16;
+      y = 16;
       bitmap = new Color32[x * y];  // bitmap.length must not be 0 because planes will turn black...
       for (j = 0; j < y; j++)
       {
