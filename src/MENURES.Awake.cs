@@ -21,14 +21,13 @@ public partial class MENURES : MonoBehaviour
         int i, j, c, tx, ty, cx, ch, cw, ix, jx;
         int count = 0;
         int adr_orig = 0;
-        int idx, tll, tbl, chunkid_planetendung, tmpplanetenanzahl;
-        int tm, tt, tmp1, tmp2, tsx, tsy, tadro, tc, tay, tax, taw;
-        string taf;
-        string fname;
+        int idx, sum_g, sum_b, chunkid_planetendung, tmpplanetenanzahl;
+        int tm, tt, charxoff_ofs, glyph_bitmap_ofs, tsx, tsy, tadro, tc, tay, tax, taw;
+        string terrain_file;
         Color32 tcol;
         bool boo0;
         int id;
-        int startar, startch, oy, tkr;
+        int startar, startch, oy, sum_r;
 
         // The statistics file is optional. When it is missing, every total starts from whatever
         // TN_Menu already holds and only the last mission is added to it.
@@ -269,7 +268,7 @@ public partial class MENURES : MonoBehaviour
 
         // Prefix for the terrain file name read from the mission below. The name from chunk 170 is
         // appended to it.
-        taf = "DATA/";
+        terrain_file = "DATA/";
 
         // Color32 holds 0..255 per channel. The channels set after Color.white override it to
         // opaque yellow.
@@ -390,9 +389,9 @@ public partial class MENURES : MonoBehaviour
                     // generate planetmap-"color" for every to be used chunk-id
                     for (c = 0; c < tmpplanetenanzahl; c++)
                     {
-                        tkr = 0;
-                        tll = 0;
-                        tbl = 0;
+                        sum_r = 0;
+                        sum_g = 0;
+                        sum_b = 0;
                         // Each texture is a 64 x 64 grid of palette indices stored 4096 bytes
                         // apart per texture. The three sums add up
                         // the red, green and blue of every cell.
@@ -401,9 +400,9 @@ public partial class MENURES : MonoBehaviour
                             for (tx = 0; tx < 64; tx++)
                             {
                                 idx = resplanet[startch + (4096 * c) + (ty * 64) + tx];
-                                tkr = tkr + texpalette[idx].r;
-                                tll = tll + texpalette[idx].g;
-                                tbl = tbl + texpalette[idx].b;
+                                sum_r = sum_r + texpalette[idx].r;
+                                sum_g = sum_g + texpalette[idx].g;
+                                sum_b = sum_b + texpalette[idx].b;
                             }
                         }
                         // Each planet gets its own block of MAX_OBJ_TEX_USED slots, so the terrain
@@ -411,9 +410,9 @@ public partial class MENURES : MonoBehaviour
                         id = (i * MAX_OBJ_TEX_USED) + c;
                         // The sums are divided by 4096 to give one average colour per
                         // texture. Convert.ToByte throws if a quotient exceeds 255.
-                        texplanetG[id].r = Convert.ToByte(tkr / 4096);
-                        texplanetG[id].g = Convert.ToByte(tll / 4096);
-                        texplanetG[id].b = Convert.ToByte(tbl / 4096);
+                        texplanetG[id].r = Convert.ToByte(sum_r / 4096);
+                        texplanetG[id].g = Convert.ToByte(sum_g / 4096);
+                        texplanetG[id].b = Convert.ToByte(sum_b / 4096);
                         texplanetG[id].a = 255;
                     }
                 }
@@ -451,9 +450,9 @@ public partial class MENURES : MonoBehaviour
             }
         }
 
-        // Counts the music files found. The log uses 0 and 5 to pick its wording.
+        // Counts the music files found. The log uses 0 and NUMBEROFMUSIC to pick its wording.
         NUMBEROFMUSIC_AVAIL = 0;
-        for (i = 0; i < 5; i++)
+        for (i = 0; i < NUMBEROFMUSIC; i++)
         {
             MUSIC_AVAIL[i] = 0;
             if (System.IO.File.Exists(ALL_MUSIC[i]) == true)
@@ -726,13 +725,13 @@ public partial class MENURES : MonoBehaviour
                 {
                     tw.WriteLine("No music tracks found.");
                 }
-                else if (NUMBEROFMUSIC_AVAIL == 5)
+                else if (NUMBEROFMUSIC_AVAIL == NUMBEROFMUSIC)
                 {
                     tw.WriteLine("All music tracks found.");
                 }
                 else
                 {
-                    tw.WriteLine(NUMBEROFMUSIC_AVAIL + " of " + 5 + " music tracks found.");
+                    tw.WriteLine(NUMBEROFMUSIC_AVAIL + " of " + NUMBEROFMUSIC + " music tracks found.");
                 }
                 tw.WriteLine("");
                 tw.WriteLine("");
@@ -927,10 +926,10 @@ public partial class MENURES : MonoBehaviour
                     tw.WriteLine("");
                 }
                 // Only the missing tracks are listed.
-                if (NUMBEROFMUSIC_AVAIL != 5)
+                if (NUMBEROFMUSIC_AVAIL != NUMBEROFMUSIC)
                 {
                     tw.WriteLine("Music files: ");
-                    for (i = 0; i < 5; i++)
+                    for (i = 0; i < NUMBEROFMUSIC; i++)
                     {
                         if (MUSIC_AVAIL[i] == 0)
                         {
@@ -981,11 +980,9 @@ public partial class MENURES : MonoBehaviour
 
             TN_Menu.MISSION = ALL_MISSIONS[current_mission];
 
-            fname = ALL_MISSIONS[current_mission];
-
             // Opens the mission file. parse_res rebuilds the chunk index from it, so every
             // find_chunkid up to the next file refers to this mission.
-            using (BinaryReader fsm = new BinaryReader(File.Open(fname, FileMode.Open, FileAccess.Read)))
+            using (BinaryReader fsm = new BinaryReader(File.Open(ALL_MISSIONS[current_mission], FileMode.Open, FileAccess.Read)))
             {
                 map = new byte[fsm.BaseStream.Length];
                 fsm.Read(map, 0, (int)fsm.BaseStream.Length);
@@ -997,9 +994,9 @@ public partial class MENURES : MonoBehaviour
                 // "DATA/" and upper-cased before it is opened.
                 for (i = 0; map[adr_orig + i] != 0; i++)
                 {
-                    taf = taf + Convert.ToChar(map[adr_orig + i]);
+                    terrain_file = terrain_file + Convert.ToChar(map[adr_orig + i]);
                 }
-                taf = taf.ToUpper();
+                terrain_file = terrain_file.ToUpper();
 
                 adr_orig = idx_adr[find_chunkid(178)];
                 // Byte 3 of chunk 178 is an ASCII digit that gives the sky index. Example: '2'
@@ -1022,7 +1019,7 @@ public partial class MENURES : MonoBehaviour
 
             // Opens the terrain file named by the mission. The map buffer and the chunk index are
             // both replaced here.
-            using (BinaryReader fsm = new BinaryReader(File.Open(taf, FileMode.Open, FileAccess.Read)))
+            using (BinaryReader fsm = new BinaryReader(File.Open(terrain_file, FileMode.Open, FileAccess.Read)))
             {
                 map = new byte[fsm.BaseStream.Length];
                 fsm.Read(map, 0, (int)fsm.BaseStream.Length);
@@ -1166,8 +1163,8 @@ public partial class MENURES : MonoBehaviour
                             tt = read_short(idx_adr[tx] + 36, ref resfont);
                             // The value is read but not kept.
                             read_short(idx_adr[tx] + 38, ref resfont);
-                            tmp1 = read_int(idx_adr[tx] + 72, ref resfont);
-                            tmp2 = read_int(idx_adr[tx] + 76, ref resfont);
+                            charxoff_ofs = read_int(idx_adr[tx] + 72, ref resfont);
+                            glyph_bitmap_ofs = read_int(idx_adr[tx] + 76, ref resfont);
                             tsx = read_short(idx_adr[tx] + 80, ref resfont);
                             tsy = read_short(idx_adr[tx] + 82, ref resfont);
                             tadro = 0;
@@ -1179,7 +1176,7 @@ public partial class MENURES : MonoBehaviour
                             }
                             for (tc = 0; tc < 97; tc++)
                             {
-                                tncharxoff[ty, tc] = read_short(idx_adr[tx] + tmp1 + tadro + (tc * 2), ref resfont);
+                                tncharxoff[ty, tc] = read_short(idx_adr[tx] + charxoff_ofs + tadro + (tc * 2), ref resfont);
                             }
                             // tm 0 means 1 bit per pixel, packed 8 pixels per byte with the most
                             // significant bit leftmost. Set bits become white and everything else
@@ -1206,7 +1203,7 @@ public partial class MENURES : MonoBehaviour
                                 {
                                     for (tax = 0; tax < tsx; tax++)
                                     {
-                                        taw = resfont[idx_adr[tx] + tmp2 + (tay * tsx) + tax];
+                                        taw = resfont[idx_adr[tx] + glyph_bitmap_ofs + (tay * tsx) + tax];
                                         if ((taw & 128) > 0)
                                         {
                                             tnfonts[ty, (tay * 1986) + (tax * 8) + 0] = tcol;
@@ -1249,13 +1246,13 @@ public partial class MENURES : MonoBehaviour
                                 // stays 255, so these fonts are opaque, unlike the 1-bit fonts.
                                 tnbitmapwidth[ty] = 1986;
                                 tnbitmapheight[ty] = tsy;
-                                Color32 to, tu;
+                                Color32 to;
                                 to = new Color32(0, 0, 0, 255); //rgba
                                 for (tay = 0; tay < tsy; tay++)
                                 {
                                     for (tax = 0; tax < tsx; tax++)
                                     {
-                                        taw = resfont[idx_adr[tx] + tmp2 + (tay * tsx) + tax];
+                                        taw = resfont[idx_adr[tx] + glyph_bitmap_ofs + (tay * tsx) + tax];
                                         to.r = 0;
                                         if (taw == 244) to.r = 172;
                                         if (taw == 245) to.r = 142;
@@ -1268,8 +1265,7 @@ public partial class MENURES : MonoBehaviour
                                         // The grey is made by copying red into green and blue.
                                         to.g = to.r;
                                         to.b = to.r;
-                                        tu = to;
-                                        tnfonts[ty, (tay * 1986) + tax] = tu;
+                                        tnfonts[ty, (tay * 1986) + tax] = to;
                                     }
                                 }
                             }
@@ -2043,7 +2039,7 @@ public partial class MENURES : MonoBehaviour
                 }
                 {
                     // Line spacing is the height of font 4.
-                    int gn_fy = (int)tnbitmapheight[4];
+                    int gn_fy = tnbitmapheight[4];
 
                     jprint_border_HSCR_pal(256, 360, 4, "for HELP press", new Color(0.9f, 0.9f, 0.9f), true);
                     jprint_border_HSCR_pal(256, 360 + gn_fy, 4, "F1 on keyboard", new Color(0.9f, 0.9f, 0.9f), true);
@@ -2089,7 +2085,7 @@ public partial class MENURES : MonoBehaviour
                         int gn_fx, gn_dx;
                         // Line spacing is the height of font 6. gn_fy is then reused as the x
                         // position of the second column.
-                        gn_fx = (int)tnbitmapheight[6];
+                        gn_fx = tnbitmapheight[6];
                         gn_fy = 50;
                         gn_dx = 32;
                         ty = 5;
@@ -2146,7 +2142,7 @@ public partial class MENURES : MonoBehaviour
 
                         jprint_border_HSCR_pal(256, (5), 4, "Xbox Controller", new Color(0.9f, 0.9f, 0.9f), true);
 
-                        gn_fx = (int)tnbitmapheight[6];
+                        gn_fx = tnbitmapheight[6];
                         gn_fy = 50;
                         gn_dx = 32;
                         ty = 32;
@@ -2203,7 +2199,7 @@ public partial class MENURES : MonoBehaviour
                         jprint_border_HSCR_pal(256, (5), 4, "Index Controller", new Color(0.9f, 0.9f, 0.9f), true);
 
 
-                        gn_fx = (int)tnbitmapheight[6];
+                        gn_fx = tnbitmapheight[6];
                         gn_fy = 50;
                         gn_dx = 32;
                         ty = 32;
@@ -2247,8 +2243,7 @@ public partial class MENURES : MonoBehaviour
 
                         HELP_SCREEN = new GameObject("GO_HELP_SCREEN");
                         HELP_SCREEN.AddComponent(typeof(MeshFilter));
-                        var gn_j5 = HELP_SCREEN.GetComponent<MeshFilter>();
-                        gn_j5.mesh = HELP_SCREEN_MESH;
+                        HELP_SCREEN.GetComponent<MeshFilter>().mesh = HELP_SCREEN_MESH;
 
                         HELP_SCREEN_MESHRENDERER = HELP_SCREEN.AddComponent(typeof(MeshRenderer)) as MeshRenderer;
                         HELP_SCREEN_MESHRENDERER.material.shader = Shader.Find("Unlit/RMS_UnlitTexTranspOverlay");
@@ -2354,28 +2349,26 @@ public partial class MENURES : MonoBehaviour
                                         {
                                             for (i = 0; i < gp_length; i++)
                                             {
-                                                int tmppk3 = gp_wav[gp_pos];
+                                                int sample_value = gp_wav[gp_pos];
                                                 gp_pos++;
                                                 // 8-bit PCM is unsigned. 127 is subtracted and the
                                                 // result divided by 128, which gives about
                                                 // -0.99..1.0.
-                                                tmppk3 = tmppk3 - 127;
-                                                float tmpf3 = (float)tmppk3 / 128;
-                                                tn_music_data[i] = tmpf3;
+                                                sample_value = sample_value - 127;
+                                                tn_music_data[i] = (float)sample_value / 128;
                                             }
                                         }
                                         if (gp_bitspersample == 16)
                                         {
                                             for (i = 0; i < gp_length; i++)
                                             {
-                                                int tmppk3 = gp_wav[gp_pos + 1] * 256 + gp_wav[gp_pos];
+                                                int sample_value = gp_wav[gp_pos + 1] * 256 + gp_wav[gp_pos];
                                                 gp_pos += 2;
                                                 // 16-bit PCM is signed little-endian, so values
                                                 // above 32767 wrap to negative. Example: 0xFFFF
                                                 // becomes -1.
-                                                if (tmppk3 > 32767) tmppk3 = -65536 + tmppk3;
-                                                float tmpf3 = (float)tmppk3 / 32768;
-                                                tn_music_data[i] = tmpf3;
+                                                if (sample_value > 32767) sample_value = -65536 + sample_value;
+                                                tn_music_data[i] = (float)sample_value / 32768;
                                             }
                                         }
 
@@ -2400,8 +2393,7 @@ public partial class MENURES : MonoBehaviour
                                     {
                                         // A failed check is appended to the startup log and the
                                         // menu continues without music.
-                                        string g2k3 = "ERROR reading wav-file: " + ALL_MUSIC[0];
-                                        System.IO.File.AppendAllLines("UNIVTNStartupLog.txt", new[] { g2k3 });
+                                        System.IO.File.AppendAllLines("UNIVTNStartupLog.txt", new[] { "ERROR reading wav-file: " + ALL_MUSIC[0] });
                                     }
                                 }
                             }

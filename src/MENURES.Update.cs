@@ -981,8 +981,8 @@ public partial class MENURES : MonoBehaviour
 
 		if (NUMBEROFMUSIC_AVAIL == 0) {
 			jprint_border_debugA (374, 42, 6, "No music files found!", new Color (0.6f, 0.2f, 0.2f), new Color (0f, 0f, 0f));
-		} else if (NUMBEROFMUSIC_AVAIL != 5) {
-			jprint_border_debugA (328, 42, 6, "Only " + NUMBEROFMUSIC_AVAIL.ToString() + " of " + 5 + " music files found!" , new Color (0.6f, 0.6f, 0.2f), new Color (0f, 0f, 0f));
+		} else if (NUMBEROFMUSIC_AVAIL != NUMBEROFMUSIC) {
+			jprint_border_debugA (328, 42, 6, "Only " + NUMBEROFMUSIC_AVAIL.ToString() + " of " + NUMBEROFMUSIC + " music files found!" , new Color (0.6f, 0.6f, 0.2f), new Color (0f, 0f, 0f));
 		}
 
 		// FPS
@@ -992,8 +992,7 @@ public partial class MENURES : MonoBehaviour
 			fps_count++;
 			// The frame rate is averaged over 30 frames and cut to one decimal.
 			if (fps_count == 30) {
-				float fps_last_arith = fps_add / fps_count;
-				fps_last = (int) (fps_last_arith * 10f);
+				fps_last = (int) (fps_add / fps_count * 10f);
 				fps_last = fps_last / 10f;
 				fps_count = 0;
 				fps_add = 0f;

@@ -144,7 +144,7 @@ public partial class MENURES : MonoBehaviour {
   /// </summary>
   public const int NUMBEROFMISSIONS = 56;   // MUST be 56 for original TerraNova content
   public const int NUMBEROFMUSIC = 5;  // MS-DOS version has only 5 of 6 tracks
-  static int NUMBEROFMUSIC_AVAIL = 5;
+  static int NUMBEROFMUSIC_AVAIL = NUMBEROFMUSIC;
   bool RSB_SETTINGS_NEED_UPDATE, DISPLAY_SETTINGS_NEED_UPDATE;
 
   // terrain
@@ -275,9 +275,9 @@ public partial class MENURES : MonoBehaviour {
     // (low), then scaled by 0.25. For example, b3=0x81 and b2=0x20 give -2048+16+2 = -2030, so
     // -507.5.
     if ((b3 & 0x80) == 0x80)
-      map_high = (float)((-2048 + ((b3 & 0x7f) << 4) + ((b2 & 0xf0) >> 4)) * 0.25f);
+      map_high = (-2048 + ((b3 & 0x7f) << 4) + ((b2 & 0xf0) >> 4)) * 0.25f;
     else
-      map_high = (float)((((b3 & 0x7f) << 4) + ((b2 & 0xf0) >> 4)) * 0.25f);
+      map_high = (((b3 & 0x7f) << 4) + ((b2 & 0xf0) >> 4)) * 0.25f;
   }
 
   void get_info(int x, int y)
@@ -289,9 +289,9 @@ public partial class MENURES : MonoBehaviour {
     map_shadow = (byte)(255 - (((b1 >> 7) + ((b2 & 3) << 1)) * 31));
     map_rotation = (byte)((b2 & 0x0C) >> 2);
     if ((b3 & 0x80) == 0x80)
-      map_high = (float)((-2048 + ((b3 & 0x7f) << 4) + ((b2 & 0xf0) >> 4)) * 0.25f);
+      map_high = (-2048 + ((b3 & 0x7f) << 4) + ((b2 & 0xf0) >> 4)) * 0.25f;
     else
-      map_high = (float)((((b3 & 0x7f) << 4) + ((b2 & 0xf0) >> 4)) * 0.25f);
+      map_high = (((b3 & 0x7f) << 4) + ((b2 & 0xf0) >> 4)) * 0.25f;
   }
 
   Color32 hack_helper(byte r, byte g, byte b)
@@ -360,7 +360,7 @@ public partial class MENURES : MonoBehaviour {
 
   Color32[] extract_bitmap(int offset, ref byte[] res)
   {
-    int i, j, k, rep, plu, x, y, compr;
+    int i, j, k, rep, decoded, x, y, compr;
     k = offset + 4;
     compr = res[k + 0] + (res[k + 1] << 8);
     k = offset + 8;
@@ -369,7 +369,7 @@ public partial class MENURES : MonoBehaviour {
     y = res[k + 0] + (res[k + 1] << 8);
     byte b, g, n, t;
     Color32[] bitmap = null;
-    plu = 0;
+    decoded = 0;
     // Bitmaps wider or taller than 256 force an unknown compression value, so they fall through to
     // the placeholder below.
     if (x > 256 || y > 256)
@@ -388,7 +388,7 @@ public partial class MENURES : MonoBehaviour {
           bitmap[k] = texpalette[t];
         }
       }
-      plu = 1;
+      decoded = 1;
     }
     if (compr == 4)
     {
@@ -494,11 +494,11 @@ public partial class MENURES : MonoBehaviour {
           Debug.Log("**NIX** " + read + ", " + b + ", " + g + ", " + n);
         }
       }
-      plu = 1;
+      decoded = 1;
     }
     // Unknown compression, or an oversize bitmap, yields a 16x16 gradient so the caller always
     // gets a non-empty bitmap. The reported size changes to 16x16 to match.
-    if (plu == 0)
+    if (decoded == 0)
     {
       x = 16;
       y = 16;
@@ -541,7 +541,7 @@ public partial class MENURES : MonoBehaviour {
   {
     bool verbose = false; // Set this to true to enable debug messages
 
-    int i, j, k, rep, plu, x, y, compr, read, readx, pal;
+    int i, j, k, rep, decoded, x, y, compr, read, readx, pal;
     byte b, g, n, t;
 
     Color32[] colors = new Color32[256];
@@ -568,7 +568,7 @@ public partial class MENURES : MonoBehaviour {
     }
 
     Color32[] bitmap = null;
-    plu = 0;
+    decoded = 0;
     if (compr == 2)
     {
       bitmap = new Color32[x * y];
@@ -581,7 +581,7 @@ public partial class MENURES : MonoBehaviour {
           bitmap[k] = texpalette[t];
         }
       }
-      plu = 1;
+      decoded = 1;
     }
     if (compr == 4)
     {
@@ -756,10 +756,10 @@ public partial class MENURES : MonoBehaviour {
           Debug.Log("**NIX** " + read + ", " + b + ", " + g + ", " + n);
         }
       }
-      plu = 1;
+      decoded = 1;
     }
 
-    if (plu == 0)
+    if (decoded == 0)
     {
       x = 16;
       y = 16;
