@@ -697,12 +697,12 @@ public class HUDMapDisplay : MonoBehaviour {
 			HUDWEAPON_UV = new Vector2[4];
 			int[] triangles = new int[6];
 			float size = 0.20f;
-			float hud_h = size * 1.2f;
-			float hud_w = size;
+			float hud_w = size * 1.2f;
+			float hud_h = size;
 			HUDWEAPON_VX [0] = new Vector3 (0, 0, 0);
-			HUDWEAPON_VX [1] = new Vector3 (hud_h, 0, 0);
-			HUDWEAPON_VX [2] = new Vector3 (hud_h, hud_w, 0);
-			HUDWEAPON_VX [3] = new Vector3 (0, hud_w, 0);
+			HUDWEAPON_VX [1] = new Vector3 (hud_w, 0, 0);
+			HUDWEAPON_VX [2] = new Vector3 (hud_w, hud_h, 0);
+			HUDWEAPON_VX [3] = new Vector3 (0, hud_h, 0);
 			// These UVs show only the left icon of the bottom half. v runs from 0.45 down to 0.08,
 			// which flips it vertically.
 			HUDWEAPON_UV [0] = new Vector2 (0.08f, 0.45f);
@@ -840,8 +840,7 @@ public class HUDMapDisplay : MonoBehaviour {
 			hwmr.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
 			hwmr.material.mainTexture = HUDWEAPON_TEX;
 			hwmr.material.color = Color.white;
-			Vector3 hsVec = Camera.main.transform.position + 1.1f * Camera.main.transform.forward - 0.8f * Camera.main.transform.right - 0.6f * Camera.main.transform.up;
-			HUDWEAPON.transform.position = hsVec;
+			HUDWEAPON.transform.position = Camera.main.transform.position + 1.1f * Camera.main.transform.forward - 0.8f * Camera.main.transform.right - 0.6f * Camera.main.transform.up;
 			HUDWEAPON.SetActive (true);
 		}
 		//WeaponEnergyDisplay
@@ -849,9 +848,9 @@ public class HUDMapDisplay : MonoBehaviour {
 			HUDENERGY_VX = new Vector3[4];
 			HUDENERGY_UV = new Vector2[4];
 			int[] triangles = new int[6];
-			float ball = 0.3f;
-			float hud_w = ball * 0.18f;
-			float hud_h = ball * 1.0f;
+			float size = 0.3f;
+			float hud_w = size * 0.18f;
+			float hud_h = size * 1.0f;
 			HUDENERGY_VX [0] = new Vector3 (0, 0, 0);
 			HUDENERGY_VX [1] = new Vector3 (hud_w, 0, 0);
 			HUDENERGY_VX [2] = new Vector3 (hud_w, hud_h, 0);
@@ -883,10 +882,10 @@ public class HUDMapDisplay : MonoBehaviour {
 			// 256x256.
 			HUDENERGY_TEX_ORIG = HUDENERGY_TEX.GetPixels ();
 			int kand, kmod;
-			for (int border = 0; border < HUDENERGY_TEX_SIZE; border++) {
+			for (int row = 0; row < HUDENERGY_TEX_SIZE; row++) {
 				for (int pos = 0; pos < 64; pos++) {
-					kand = pos + border * HUDENERGY_TEX_SIZE;
-					kmod = pos + border * 64;
+					kand = pos + row * HUDENERGY_TEX_SIZE;
+					kmod = pos + row * 64;
 					HUDENERGY_TEX_MOD [kmod] = HUDENERGY_TEX_ORIG [kand];
 				}
 			}
@@ -904,8 +903,7 @@ public class HUDMapDisplay : MonoBehaviour {
 			HUDENERGY_MR.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
 			HUDENERGY_MR.material.mainTexture = HUDENERGY_TEX_GFX;
 			HUDENERGY_MR.material.color = Color.white;
-			Vector3 hsVec = Camera.main.transform.position + 1.1f * Camera.main.transform.forward - 0.3f * Camera.main.transform.right - 0.6f * Camera.main.transform.up;
-			HUDENERGY.transform.position = hsVec;
+			HUDENERGY.transform.position = Camera.main.transform.position + 1.1f * Camera.main.transform.forward - 0.3f * Camera.main.transform.right - 0.6f * Camera.main.transform.up;
 			HUDENERGY.SetActive (true);
 		}
 		
@@ -1242,13 +1240,13 @@ public class HUDMapDisplay : MonoBehaviour {
 		Translation.y = 0f; //y aussen pre rotation
 		Translation.z = 0f;
 		Quaternion Rotation;
-		float x212 = 1f; //x aussen pre skalierung
-		float y212 = 1f; //y aussen pre skalierung
+		float scale_x = 1f; //x aussen pre skalierung
+		float scale_y = 1f; //y aussen pre skalierung
 		Rotation.x = 0f;
 		Rotation.y = 0f;
 		Rotation.z = 0.5f;
 		Rotation.w = 0f;
-		zl_x1 *= x212; zl_y1 *= y212; zl_x2 *= x212; zl_y2 *= y212; zl_x3 *= x212; zl_y3 *= y212; zl_x4 *= x212; zl_y4 *= y212;
+		zl_x1 *= scale_x; zl_y1 *= scale_y; zl_x2 *= scale_x; zl_y2 *= scale_y; zl_x3 *= scale_x; zl_y3 *= scale_y; zl_x4 *= scale_x; zl_y4 *= scale_y;
 		Vector2 zl_temp;
 		zl_temp.x = zl_x1;
 		zl_temp.y = zl_y1;
@@ -1707,8 +1705,8 @@ public class HUDMapDisplay : MonoBehaviour {
 		if (Enemies.Enemy_Focus_id >= 0 && Enemies.Enemy_Dist[Enemies.Enemy_Focus_id] < PlayerMovement.PlayerSensorRange && !MAP_is_visible) {
 			HUDENEMY.SetActive(true);
 			en_h = (int)Enemies.Enemy_health[Enemies.Enemy_Focus_id];
-			// The yellow or grey number is the square root of Enemy_Dist, not the distance itself.
-			int en_height = (int)(Mathf.Sqrt(Enemies.Enemy_Dist[Enemies.Enemy_Focus_id]));
+			// The yellow or grey number is the distance; Enemy_Dist holds it squared.
+			int en_range = (int)(Mathf.Sqrt(Enemies.Enemy_Dist[Enemies.Enemy_Focus_id]));
             map_enemy_tex.SetPixels(map_enemy_tex_orig); //clean map
 			if (Enemies.Enemy_Dist[Enemies.Enemy_Focus_id] < PlayerMovement.PlayerWeaponRange) {
 				// Inside weapon range, a full yellow frame is drawn over the red ticks.
@@ -1747,9 +1745,9 @@ public class HUDMapDisplay : MonoBehaviour {
 				jprint_enemy_border(4, 5, 0, "Clone 3", Color.white, Color.black);
 			jprint_enemy_border(4, 30, 7, en_h.ToString (), Color.red, Color.black);
 			if (Enemies.Enemy_Dist[Enemies.Enemy_Focus_id] < PlayerMovement.PlayerWeaponRange)
-				jprint_enemy_border(4, 45, 7, en_height.ToString (), Color.yellow, Color.black);
+				jprint_enemy_border(4, 45, 7, en_range.ToString (), Color.yellow, Color.black);
 			else
-				jprint_enemy_border(4, 45, 7, en_height.ToString (), Color.gray, Color.black);
+				jprint_enemy_border(4, 45, 7, en_range.ToString (), Color.gray, Color.black);
 			map_enemy_tex.Apply(false);
 			en_vec = Enemies.Enemy_pos[Enemies.Enemy_Focus_id];
 			// Lifted 1.8 units so the panel floats above the enemy's feet position.
@@ -2041,17 +2039,16 @@ public class HUDMapDisplay : MonoBehaviour {
 				new_hud_pos -= 0.6f * hus_up;
 				HUDENERGY.transform.position = new_hud_pos;
 				HUDENERGY.transform.forward = hus_forward;
-				int g = (int)(PlayerMovement.PlayerWeaponEnergy);
-				int g2 = 2 * g;
+				int g2 = 2 * (int)(PlayerMovement.PlayerWeaponEnergy);
 				c = 0;
 				if (PlayerMovement.PlayerWeaponEnergyState == 0) c = 128;
 				int kand, kmod, pos;
-				for (int border = 23; border < 234; border++) {
-					kand = border * HUDENERGY_TEX_SIZE;
-					kmod = border * 64;
+				for (int row = 23; row < 234; row++) {
+					kand = row * HUDENERGY_TEX_SIZE;
+					kmod = row * 64;
 					// g2 is twice the energy, so rows from 29 up to 29 + g2 are drawn lit. For
 					// example, energy 50 gives g2 100 and lights rows 23..128.
-					if (border - 29 < g2) {
+					if (row - 29 < g2) {
 						// Source columns are offset by 64 for the lit half. State 0 adds 128 to
 						// take a second set of columns, so the source texture is assumed to be 256
 						// wide with four 64-column strips.
@@ -2060,9 +2057,7 @@ public class HUDMapDisplay : MonoBehaviour {
 						pos = c + kand;
 					}
 					for (int pos2 = 18; pos2 < 47; pos2++) {
-						int kand2 = pos2 + pos;
-						int kmod2 = pos2 + kmod;
-						HUDENERGY_TEX_MOD [kmod2] = HUDENERGY_TEX_ORIG [kand2];
+						HUDENERGY_TEX_MOD [pos2 + kmod] = HUDENERGY_TEX_ORIG [pos2 + pos];
 					}
 				}
 				HUDENERGY_TEX_GFX.SetPixels (HUDENERGY_TEX_MOD);

@@ -57,8 +57,8 @@ public class PrepareSky : MonoBehaviour
 			}
 
 			// erzeuge Mesh 
-			Mesh dummyMESH = new Mesh ();
-			dummyMESH.name = "ME_sky";
+			Mesh sky_mesh = new Mesh ();
+			sky_mesh.name = "ME_sky";
 
 			/// ERZEUGEN DER VERTEXTABELLEN / UV-Tabellen UND TRIANGLE-Tabelle
 			sky_heigth = RES.Cloud_Height;
@@ -101,13 +101,13 @@ public class PrepareSky : MonoBehaviour
 			}
 			
 			// uebertrage Vertices und Triangles ans Mesh, sie liegen im Array im lokalen Koordinatensystem der GO
-			dummyMESH.vertices = vertices;
-			dummyMESH.uv = uv;
-			dummyMESH.triangles = triangles;
+			sky_mesh.vertices = vertices;
+			sky_mesh.uv = uv;
+			sky_mesh.triangles = triangles;
 		
 			// globale Uebertraguungvariablen
 			GO_skyA = new GameObject ("GO_sky");
-			ME_skyA = dummyMESH;
+			ME_skyA = sky_mesh;
 			GO_skyA.AddComponent (typeof(MeshFilter));
 			GO_skyA.GetComponent<MeshFilter>().mesh = ME_skyA;
 			GO_skyA.AddComponent (typeof(MeshRenderer));
@@ -149,7 +149,7 @@ public class PrepareSky : MonoBehaviour
 		{
 			SUNSPRITE_VX = new Vector3[4];
 			SUNSPRITE_UV = new Vector2[4];
-			int[] dummytris = new int[6];
+			int[] sun_triangles = new int[6];
 			
 			float abstand = 42f;
 			float winkel = 1.7f;
@@ -208,8 +208,8 @@ public class PrepareSky : MonoBehaviour
 
 
 		// Triangles zuweisen
-			dummytris[0] = 2; dummytris[1] = 1; dummytris[2] = 0;
-			dummytris[3] = 3; dummytris[4] = 2; dummytris[5] = 0; 
+			sun_triangles[0] = 2; sun_triangles[1] = 1; sun_triangles[2] = 0;
+			sun_triangles[3] = 3; sun_triangles[4] = 2; sun_triangles[5] = 0; 
 			
 
 		// Objekt bzw Mesh erzeugen
@@ -218,7 +218,7 @@ public class PrepareSky : MonoBehaviour
 			
 			SUNSPRITE_MESH.vertices = SUNSPRITE_VX;
 			SUNSPRITE_MESH.uv = SUNSPRITE_UV;
-			SUNSPRITE_MESH.triangles = dummytris;
+			SUNSPRITE_MESH.triangles = sun_triangles;
 			
 		
 			
@@ -232,22 +232,21 @@ public class PrepareSky : MonoBehaviour
 			meshRenderer.material.mainTexture = SUNSPRITE_TEX;
 			meshRenderer.material.color = Color.white;
 		// GameObject rotieren
-			Vector3 sunpos = Camera.main.transform.position + 2000f * SUNSPRITE_DIR;
-			SUNSPRITE.transform.position = sunpos;
-			float dummywinkel = 0;
+			SUNSPRITE.transform.position = Camera.main.transform.position + 2000f * SUNSPRITE_DIR;
+			float sun_yaw = 0;
 
 			// Each of the eight compass pairs of sun x/y turns the quad about y in 45 degree steps
 			// so it faces back toward the origin; other pairs leave it at 0.
-			if (TN_Menu.Calculate_Shadows_Sun_x == 0 && TN_Menu.Calculate_Shadows_Sun_y == -1) dummywinkel = 90;
-			if (TN_Menu.Calculate_Shadows_Sun_x == 1 && TN_Menu.Calculate_Shadows_Sun_y == -1) dummywinkel = 135;
-			if (TN_Menu.Calculate_Shadows_Sun_x == 1 && TN_Menu.Calculate_Shadows_Sun_y == 0) dummywinkel = 180;
-			if (TN_Menu.Calculate_Shadows_Sun_x == 1 && TN_Menu.Calculate_Shadows_Sun_y == 1) dummywinkel = 225;
-			if (TN_Menu.Calculate_Shadows_Sun_x == 0 && TN_Menu.Calculate_Shadows_Sun_y == 1) dummywinkel = 270;
-			if (TN_Menu.Calculate_Shadows_Sun_x == -1 && TN_Menu.Calculate_Shadows_Sun_y == 1) dummywinkel = 315;
-			if (TN_Menu.Calculate_Shadows_Sun_x == -1 && TN_Menu.Calculate_Shadows_Sun_y == 0) dummywinkel = 0;
-			if (TN_Menu.Calculate_Shadows_Sun_x == -1 && TN_Menu.Calculate_Shadows_Sun_y == -1) dummywinkel = 45;
+			if (TN_Menu.Calculate_Shadows_Sun_x == 0 && TN_Menu.Calculate_Shadows_Sun_y == -1) sun_yaw = 90;
+			if (TN_Menu.Calculate_Shadows_Sun_x == 1 && TN_Menu.Calculate_Shadows_Sun_y == -1) sun_yaw = 135;
+			if (TN_Menu.Calculate_Shadows_Sun_x == 1 && TN_Menu.Calculate_Shadows_Sun_y == 0) sun_yaw = 180;
+			if (TN_Menu.Calculate_Shadows_Sun_x == 1 && TN_Menu.Calculate_Shadows_Sun_y == 1) sun_yaw = 225;
+			if (TN_Menu.Calculate_Shadows_Sun_x == 0 && TN_Menu.Calculate_Shadows_Sun_y == 1) sun_yaw = 270;
+			if (TN_Menu.Calculate_Shadows_Sun_x == -1 && TN_Menu.Calculate_Shadows_Sun_y == 1) sun_yaw = 315;
+			if (TN_Menu.Calculate_Shadows_Sun_x == -1 && TN_Menu.Calculate_Shadows_Sun_y == 0) sun_yaw = 0;
+			if (TN_Menu.Calculate_Shadows_Sun_x == -1 && TN_Menu.Calculate_Shadows_Sun_y == -1) sun_yaw = 45;
 
-			SUNSPRITE.transform.Rotate(0,dummywinkel,0);
+			SUNSPRITE.transform.Rotate(0,sun_yaw,0);
 			
 			SUNSPRITE_aktiv = true;
 			SUNSPRITE.SetActive (true);

@@ -56,7 +56,7 @@ public class PrepareUpdate : MonoBehaviour {
         {
             Vector3 Q;
             float dist_min;
-            int id_max;
+            int focus_id;
             bool is_new_id = false;
             int l;
 
@@ -89,7 +89,7 @@ public class PrepareUpdate : MonoBehaviour {
                 dist_min = PlayerMovement.PlayerWeaponRange;
             }
 
-            id_max = -1;
+            focus_id = -1;
             P.x = 0.0f; P.y = 0; P.z = 0;
             // Search starts after the current focus and wraps, so each press moves to the next
             // fitting enemy instead of the nearest.
@@ -111,7 +111,7 @@ public class PrepareUpdate : MonoBehaviour {
                         if (Vector3.Dot(P, forward) > 0.5f)
                         {
                             dist_min = dist;
-                            id_max = k;
+                            focus_id = k;
                             is_new_id = true;
                         }
                     }
@@ -121,7 +121,7 @@ public class PrepareUpdate : MonoBehaviour {
                 if (k == Enemies.Enemy_number) { k = 0; }
             }
 
-            Enemies.Enemy_Focus_id = id_max;
+            Enemies.Enemy_Focus_id = focus_id;
 
         }
     }
