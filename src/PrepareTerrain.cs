@@ -142,19 +142,19 @@ public class PrepareTerrain : MonoBehaviour
             ME_Triangles = new int[12 * CHUNKSIZE * CHUNKSIZE];
         }
 
-        char[] x_ = { (char)0, (char)0 };
-        Color32 rti;
-        rti.r = 255; rti.g = 128;rti.b = 128; rti.a = 255;
+        char[] chunk_digits = { (char)0, (char)0 };
+        Color32 texel;
+        texel.r = 255; texel.g = 128;texel.b = 128; texel.a = 255;
 
         Vector2 t00, t10, t11, t01, tmid;
         
-        Vector2 ruui_A;
-        ruui_A.x = 0.0f;
-        ruui_A.y = 0.0f;
-        Vector2 ruui_B = ruui_A;
-        Vector2 ruui_C = ruui_A;
-        Vector2 ruui_D = ruui_A;
-        Vector2 ruui_E = ruui_A;
+        Vector2 uv_A;
+        uv_A.x = 0.0f;
+        uv_A.y = 0.0f;
+        Vector2 uv_B = uv_A;
+        Vector2 uv_C = uv_A;
+        Vector2 uv_D = uv_A;
+        Vector2 uv_E = uv_A;
         
 
         // Create map_tex_orig...
@@ -195,10 +195,10 @@ public class PrepareTerrain : MonoBehaviour
 			k = zs1 * CHUNKSIZE * 2;
 			for (i = 0; i < CHUNKSIZE; i++)
 			{
-			    rti = RES.texplanetA[hs + jchunk*CHUNKSIZE + i];
+			    texel = RES.texplanetA[hs + jchunk*CHUNKSIZE + i];
 				for (zc = 0; zc < HALFCHUNKSIZE; zc++)
 				{
-					map_tex_orig[j + i + 1024 * (k + zc)] = rti;                    
+					map_tex_orig[j + i + 1024 * (k + zc)] = texel;                    
 				}
 			}
 
@@ -208,10 +208,10 @@ public class PrepareTerrain : MonoBehaviour
 			k = zs1*CHUNKSIZE*2 + CHUNKSIZE + HALFCHUNKSIZE;
 			for (i = 0; i < CHUNKSIZE; i++)
 			{
-			    rti = RES.texplanetA[hs + jchunk*CHUNKSIZE + i];
+			    texel = RES.texplanetA[hs + jchunk*CHUNKSIZE + i];
 				for (zc = 0; zc < HALFCHUNKSIZE; zc++)
 				{
-					map_tex_orig[j + i + 1024 * (k + zc)] = rti;
+					map_tex_orig[j + i + 1024 * (k + zc)] = texel;
 				}
 			}
 
@@ -221,10 +221,10 @@ public class PrepareTerrain : MonoBehaviour
 			k = zs1*CHUNKSIZE*2 + HALFCHUNKSIZE;
 			for (zc = 0; zc < CHUNKSIZE; zc++)
 			{
-			    rti = RES.texplanetA[hs + zc * CHUNKSIZE + schunk];
+			    texel = RES.texplanetA[hs + zc * CHUNKSIZE + schunk];
 				for (i = 0; i < HALFCHUNKSIZE; i++)
 				{
-					map_tex_orig[j + i + 1024 * (k + zc)] = rti;
+					map_tex_orig[j + i + 1024 * (k + zc)] = texel;
 				}
 			}
 
@@ -234,10 +234,10 @@ public class PrepareTerrain : MonoBehaviour
 			k = zs1*CHUNKSIZE*2 + HALFCHUNKSIZE;
 			for (zc = 0; zc < CHUNKSIZE; zc++)
 			{
-			    rti = RES.texplanetA[hs + zc * CHUNKSIZE + schunk];
+			    texel = RES.texplanetA[hs + zc * CHUNKSIZE + schunk];
 				for (i = 0; i < HALFCHUNKSIZE; i++)
 				{
-					map_tex_orig[j + i + 1024 * (k + zc)] = rti;
+					map_tex_orig[j + i + 1024 * (k + zc)] = texel;
 				}
 			}
 
@@ -246,12 +246,12 @@ public class PrepareTerrain : MonoBehaviour
 			// Each corner block is filled with the single corner texel of the tile.
 			j = zs0 * CHUNKSIZE * 2;
 			k = zs1 * CHUNKSIZE * 2;
-		    rti = RES.texplanetA[hs + jchunk*CHUNKSIZE + schunk];
+		    texel = RES.texplanetA[hs + jchunk*CHUNKSIZE + schunk];
 			for (zc = 0; zc < HALFCHUNKSIZE; zc++)
 			{
 				for (i = 0; i < HALFCHUNKSIZE; i++)
 				{
-					map_tex_orig[j + i + 1024 * (k + zc)] = rti;
+					map_tex_orig[j + i + 1024 * (k + zc)] = texel;
 				}
 			}
 
@@ -259,12 +259,12 @@ public class PrepareTerrain : MonoBehaviour
 			schunk = CHUNKSIZE - 1; jchunk = 0;
 			j = zs0 * CHUNKSIZE * 2 + CHUNKSIZE + HALFCHUNKSIZE;
 			k = zs1 * CHUNKSIZE * 2;
-		    rti = RES.texplanetA[hs + jchunk*CHUNKSIZE + schunk];
+		    texel = RES.texplanetA[hs + jchunk*CHUNKSIZE + schunk];
 			for (zc = 0; zc < HALFCHUNKSIZE; zc++)
 			{
 				for (i = 0; i < HALFCHUNKSIZE; i++)
 				{
-					map_tex_orig[j + i + 1024 * (k + zc)] = rti;
+					map_tex_orig[j + i + 1024 * (k + zc)] = texel;
 				}
 			}
 
@@ -272,12 +272,12 @@ public class PrepareTerrain : MonoBehaviour
 			schunk = 0; jchunk = CHUNKSIZE - 1;
 			j = zs0 * CHUNKSIZE * 2;
 			k = zs1 * CHUNKSIZE * 2 + CHUNKSIZE + HALFCHUNKSIZE;
-		    rti = RES.texplanetA[hs + jchunk*CHUNKSIZE + schunk];
+		    texel = RES.texplanetA[hs + jchunk*CHUNKSIZE + schunk];
 			for (zc = 0; zc < HALFCHUNKSIZE; zc++)
 			{
 				for (i = 0; i < HALFCHUNKSIZE; i++)
 				{
-					map_tex_orig[j + i + 1024 * (k + zc)] = rti;
+					map_tex_orig[j + i + 1024 * (k + zc)] = texel;
 				}
 			}
 
@@ -285,12 +285,12 @@ public class PrepareTerrain : MonoBehaviour
 			schunk = CHUNKSIZE - 1; jchunk = CHUNKSIZE - 1;
 			j = zs0 * CHUNKSIZE * 2 + CHUNKSIZE + HALFCHUNKSIZE;
 			k = zs1 * CHUNKSIZE * 2 + CHUNKSIZE + HALFCHUNKSIZE;
-		    rti = RES.texplanetA[hs + jchunk*CHUNKSIZE + schunk];
+		    texel = RES.texplanetA[hs + jchunk*CHUNKSIZE + schunk];
 			for (zc = 0; zc < HALFCHUNKSIZE; zc++)
 			{
 				for (i = 0; i < HALFCHUNKSIZE; i++)
 				{
-					map_tex_orig[j + i + 1024 * (k + zc)] = rti;
+					map_tex_orig[j + i + 1024 * (k + zc)] = texel;
 				}
 			}
         }
@@ -306,15 +306,15 @@ public class PrepareTerrain : MonoBehaviour
 			for (xc = 0; xc < 1024; xc++)
 			{
 				hs = xc + 1024 * zc;			
-				rti = map_tex_orig[hs];
+				texel = map_tex_orig[hs];
 				
 				j = xc + 2048 * zc;
                 // The same texel is written to (x, z), (x+1024, z), (x, z+1024) and (x+1024,
                 // z+1024).
-                map_tex_orig_full[j].r = rti.r; map_tex_orig_full[j].g = rti.g; map_tex_orig_full[j].b = rti.b; map_tex_orig_full[j].a = rti.a; j+=1024;
-                map_tex_orig_full[j].r = rti.r; map_tex_orig_full[j].g = rti.g; map_tex_orig_full[j].b = rti.b; map_tex_orig_full[j].a = rti.a; j+=2048*1024;
-                map_tex_orig_full[j].r = rti.r; map_tex_orig_full[j].g = rti.g; map_tex_orig_full[j].b = rti.b; map_tex_orig_full[j].a = rti.a; j = xc + 2048 * zc + 1024*1024 + 1024*1024;
-                map_tex_orig_full[j].r = rti.r; map_tex_orig_full[j].g = rti.g; map_tex_orig_full[j].b = rti.b; map_tex_orig_full[j].a = rti.a;
+                map_tex_orig_full[j].r = texel.r; map_tex_orig_full[j].g = texel.g; map_tex_orig_full[j].b = texel.b; map_tex_orig_full[j].a = texel.a; j+=1024;
+                map_tex_orig_full[j].r = texel.r; map_tex_orig_full[j].g = texel.g; map_tex_orig_full[j].b = texel.b; map_tex_orig_full[j].a = texel.a; j+=2048*1024;
+                map_tex_orig_full[j].r = texel.r; map_tex_orig_full[j].g = texel.g; map_tex_orig_full[j].b = texel.b; map_tex_orig_full[j].a = texel.a; j = xc + 2048 * zc + 1024*1024 + 1024*1024;
+                map_tex_orig_full[j].r = texel.r; map_tex_orig_full[j].g = texel.g; map_tex_orig_full[j].b = texel.b; map_tex_orig_full[j].a = texel.a;
             }
         }
 
@@ -337,10 +337,10 @@ public class PrepareTerrain : MonoBehaviour
 							for (xc = 0; xc < RES.obj_tex_sx[k]; xc++)
 							{
 								hs = xc + RES.obj_tex_sx[k] * zc;
-								rti = RES.obj_tex[k][hs];
+								texel = RES.obj_tex[k][hs];
 								// Only texels with alpha above 128 are stamped, and only their
 								// RGB. The atlas alpha underneath stays as it was.
-								if (rti.a > 128)
+								if (texel.a > 128)
 								{
 									// Each overlay is stamped into the centre of all 64 tile slots
 									// of its quadrant, so any tile type can show the crossing.
@@ -373,8 +373,8 @@ public class PrepareTerrain : MonoBehaviour
 												}
 											}
 		
-											map_tex_orig_full[hs].r = rti.r; map_tex_orig_full[hs].g = rti.g;
-											map_tex_orig_full[hs].b = rti.b;
+											map_tex_orig_full[hs].r = texel.r; map_tex_orig_full[hs].g = texel.g;
+											map_tex_orig_full[hs].b = texel.b;
 										}
 									}
 								}
@@ -711,9 +711,9 @@ public class PrepareTerrain : MonoBehaviour
 
                 Mesh me = new Mesh();
 				// The chunk name uses one hex digit per axis, for example ci=11, cn=2 gives "B2".
-				if (ci < 10) { x_[0] = (char)('0' + ci); } else { x_[0] = (char)('A' + ci - 10); }
-				if (cn < 10) { x_[1] = (char)('0' + cn); } else { x_[1] = (char)('A' + cn - 10); }
-                me.name = "ME_chunk_A_" + x_[0] + x_[1];
+				if (ci < 10) { chunk_digits[0] = (char)('0' + ci); } else { chunk_digits[0] = (char)('A' + ci - 10); }
+				if (cn < 10) { chunk_digits[1] = (char)('0' + cn); } else { chunk_digits[1] = (char)('A' + cn - 10); }
+                me.name = "ME_chunk_A_" + chunk_digits[0] + chunk_digits[1];
 
 				// The UV array is new for every chunk, because a reference to it is kept in
 				// ME_terrainA_UV.
@@ -792,22 +792,22 @@ public class PrepareTerrain : MonoBehaviour
                         // stay in place.
                         if (typ == 0)
                         {
-                            ruui_A = t00; ruui_B = t10; ruui_C = t11; ruui_D = t01;
+                            uv_A = t00; uv_B = t10; uv_C = t11; uv_D = t01;
                         }
                         
                         if (typ == 1)
                         {
-                            ruui_A = t01; ruui_B = t00; ruui_C = t10; ruui_D = t11;
+                            uv_A = t01; uv_B = t00; uv_C = t10; uv_D = t11;
                         }
                         
                         if (typ == 2)
                         {
-                            ruui_A = t11; ruui_B = t01; ruui_C = t00; ruui_D = t10;
+                            uv_A = t11; uv_B = t01; uv_C = t00; uv_D = t10;
                         }
                         
                         if (typ == 3)
                         {
-                            ruui_A = t10; ruui_B = t11; ruui_C = t01; ruui_D = t00;
+                            uv_A = t10; uv_B = t11; uv_C = t01; uv_D = t00;
                         }
                         
                         
@@ -819,7 +819,7 @@ public class PrepareTerrain : MonoBehaviour
 						ME_Vertices[x0 + typ].z = xc;
 						ME_Vertices[x0 + typ].y = RES.terrain_high[k];
 						ME_Vertices[x0 + typ].x = zc;
-						ME_Uvs[x0 + typ] = ruui_A;
+						ME_Uvs[x0 + typ] = uv_A;
 						// Tile colours are raised to the power 2.2. Example: 128 gives 255 *
 						// 0.502^2.2, about 55.
 						ME_Colors[x0 + typ].r = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].r / 255.0f, 2.2f));
@@ -833,7 +833,7 @@ public class PrepareTerrain : MonoBehaviour
 						ME_Vertices[x0 + typ].z = xc + 6;
 						ME_Vertices[x0 + typ].y = RES.terrain_high[k];
 						ME_Vertices[x0 + typ].x = zc;
-						ME_Uvs[x0 + typ] = ruui_B;
+						ME_Uvs[x0 + typ] = uv_B;
 						ME_Colors[x0 + typ].r = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].r / 255.0f, 2.2f));
 						ME_Colors[x0 + typ].g = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].g / 255.0f, 2.2f));
 						ME_Colors[x0 + typ].b = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].b / 255.0f, 2.2f));
@@ -843,7 +843,7 @@ public class PrepareTerrain : MonoBehaviour
 						ME_Vertices[x0 + typ].z = xc + 6;
 						ME_Vertices[x0 + typ].y = RES.terrain_high[k];
 						ME_Vertices[x0 + typ].x = zc + 6;
-						ME_Uvs[x0 + typ] = ruui_C;
+						ME_Uvs[x0 + typ] = uv_C;
 						ME_Colors[x0 + typ].r = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].r / 255.0f, 2.2f));
 						ME_Colors[x0 + typ].g = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].g / 255.0f, 2.2f));
 						ME_Colors[x0 + typ].b = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].b / 255.0f, 2.2f));
@@ -853,7 +853,7 @@ public class PrepareTerrain : MonoBehaviour
 						ME_Vertices[x0 + typ].z = xc;
 						ME_Vertices[x0 + typ].y = RES.terrain_high[k];
 						ME_Vertices[x0 + typ].x = zc + 6;
-						ME_Uvs[x0 + typ] = ruui_D;
+						ME_Uvs[x0 + typ] = uv_D;
 						ME_Colors[x0 + typ].r = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].r / 255.0f, 2.2f));
 						ME_Colors[x0 + typ].g = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].g / 255.0f, 2.2f));
 						ME_Colors[x0 + typ].b = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].b / 255.0f, 2.2f));
@@ -878,7 +878,7 @@ public class PrepareTerrain : MonoBehaviour
                 // lit on its own.
                 me.RecalculateNormals();
 
-                GameObject Go = new GameObject("GO_chunk_A_" + x_[0] + x_[1]);
+                GameObject Go = new GameObject("GO_chunk_A_" + chunk_digits[0] + chunk_digits[1]);
                 (Go.AddComponent(typeof(MeshFilter)) as MeshFilter).mesh = me;
 				
 				MeshRenderer renderer = Go.AddComponent(typeof(MeshRenderer)) as MeshRenderer;
@@ -913,9 +913,9 @@ public class PrepareTerrain : MonoBehaviour
 				// Create Mesh
 
                 Mesh me = new Mesh();
-				if (ci < 10) { x_[0] = (char)('0' + ci); } else { x_[0] = (char)('A' + ci - 10); }
-				if (cn < 10) { x_[1] = (char)('0' + cn); } else { x_[1] = (char)('A' + cn - 10); }
-                me.name = "ME_chunk_A_" + x_[0] + x_[1];
+				if (ci < 10) { chunk_digits[0] = (char)('0' + ci); } else { chunk_digits[0] = (char)('A' + ci - 10); }
+				if (cn < 10) { chunk_digits[1] = (char)('0' + cn); } else { chunk_digits[1] = (char)('A' + cn - 10); }
+                me.name = "ME_chunk_A_" + chunk_digits[0] + chunk_digits[1];
 
 				Vector2[] ME_Uvs = new Vector2[5 * CHUNKSIZE * CHUNKSIZE];
 				
@@ -983,105 +983,103 @@ public class PrepareTerrain : MonoBehaviour
                         
                         if (typ == 0)
                         {
-                            ruui_A = t00; ruui_B = t10; ruui_C = t11; ruui_D = t01;
+                            uv_A = t00; uv_B = t10; uv_C = t11; uv_D = t01;
                         }
                         
                         if (typ == 1)
                         {
-                            ruui_A = t01; ruui_B = t00; ruui_C = t10; ruui_D = t11;
+                            uv_A = t01; uv_B = t00; uv_C = t10; uv_D = t11;
                         }
                         
                         if (typ == 2)
                         {
-                            ruui_A = t11; ruui_B = t01; ruui_C = t00; ruui_D = t10;
+                            uv_A = t11; uv_B = t01; uv_C = t00; uv_D = t10;
                         }
                         
                         if (typ == 3)
                         {
-                            ruui_A = t10; ruui_B = t11; ruui_C = t01; ruui_D = t00;
+                            uv_A = t10; uv_B = t11; uv_C = t01; uv_D = t00;
                         }
                         
                         
                         // ... Fix Missing Mesh Rotation (END)
                         
-                        ruui_E = tmid;
+                        uv_E = tmid;
                         
-                        // Despite the names, r01 sums heights, g/b/a sum the colour channels and
-                        // s01 sums the shadow.
-                        float ACOL_r01 = 0, ACOL_g01 = 0, ACOL_b01 = 0, ACOL_a01 = 0, ACOL_s01 = 0;
+                        float sum_height = 0, sum_r = 0, sum_g = 0, sum_b = 0, sum_shadow = 0;
                         
 
 						typ = 0; k = i;
 						ME_Vertices[z1 + typ].z = xc;
 						ME_Vertices[z1 + typ].y = RES.terrain_high[k];
 						ME_Vertices[z1 + typ].x = zc;
-						ME_Uvs[z1 + typ] = ruui_A;
+						ME_Uvs[z1 + typ] = uv_A;
 						ME_Colors[z1 + typ].r = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].r / 255.0f, 2.2f));
 						ME_Colors[z1 + typ].g = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].g / 255.0f, 2.2f));
 						ME_Colors[z1 + typ].b = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].b / 255.0f, 2.2f));
 						ME_Colors[z1 + typ].a = (byte)(255.0f * Mathf.Pow(RES.terrain_shadow[k] / 255.0f, 2.2f));
-						ACOL_r01 += ME_Vertices[z1 + typ].y;
-						ACOL_g01 += ME_Colors[z1 + typ].r;
-						ACOL_b01 += ME_Colors[z1 + typ].g;
-						ACOL_a01 += ME_Colors[z1 + typ].b;
-						ACOL_s01 += ME_Colors[z1 + typ].a;
+						sum_height += ME_Vertices[z1 + typ].y;
+						sum_r += ME_Colors[z1 + typ].r;
+						sum_g += ME_Colors[z1 + typ].g;
+						sum_b += ME_Colors[z1 + typ].b;
+						sum_shadow += ME_Colors[z1 + typ].a;
 						
 						typ = 1; k = i + 1;
 						ME_Vertices[z1 + typ].z = xc + 6;
 						ME_Vertices[z1 + typ].y = RES.terrain_high[k];
 						ME_Vertices[z1 + typ].x = zc;
-						ME_Uvs[z1 + typ] = ruui_B;
+						ME_Uvs[z1 + typ] = uv_B;
 						ME_Colors[z1 + typ].r = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].r / 255.0f, 2.2f));
 						ME_Colors[z1 + typ].g = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].g / 255.0f, 2.2f));
 						ME_Colors[z1 + typ].b = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].b / 255.0f, 2.2f));
 						ME_Colors[z1 + typ].a = (byte)(255.0f * Mathf.Pow(RES.terrain_shadow[k] / 255.0f, 2.2f));
-						ACOL_r01 += ME_Vertices[z1 + typ].y;
-						ACOL_g01 += ME_Colors[z1 + typ].r;
-						ACOL_b01 += ME_Colors[z1 + typ].g;
-						ACOL_a01 += ME_Colors[z1 + typ].b;
-						ACOL_s01 += ME_Colors[z1 + typ].a;
+						sum_height += ME_Vertices[z1 + typ].y;
+						sum_r += ME_Colors[z1 + typ].r;
+						sum_g += ME_Colors[z1 + typ].g;
+						sum_b += ME_Colors[z1 + typ].b;
+						sum_shadow += ME_Colors[z1 + typ].a;
 						
 						typ = 2; k = i + 1 + 1025;
 						ME_Vertices[z1 + typ].z = xc + 6;
 						ME_Vertices[z1 + typ].y = RES.terrain_high[k];
 						ME_Vertices[z1 + typ].x = zc + 6;
-						ME_Uvs[z1 + typ] = ruui_C;
+						ME_Uvs[z1 + typ] = uv_C;
 						ME_Colors[z1 + typ].r = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].r / 255.0f, 2.2f));
 						ME_Colors[z1 + typ].g = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].g / 255.0f, 2.2f));
 						ME_Colors[z1 + typ].b = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].b / 255.0f, 2.2f));
 						ME_Colors[z1 + typ].a = (byte)(255.0f * Mathf.Pow(RES.terrain_shadow[k] / 255.0f, 2.2f));
-						ACOL_r01 += ME_Vertices[z1 + typ].y;
-						ACOL_g01 += ME_Colors[z1 + typ].r;
-						ACOL_b01 += ME_Colors[z1 + typ].g;
-						ACOL_a01 += ME_Colors[z1 + typ].b;
-						ACOL_s01 += ME_Colors[z1 + typ].a;
+						sum_height += ME_Vertices[z1 + typ].y;
+						sum_r += ME_Colors[z1 + typ].r;
+						sum_g += ME_Colors[z1 + typ].g;
+						sum_b += ME_Colors[z1 + typ].b;
+						sum_shadow += ME_Colors[z1 + typ].a;
 						
 						typ = 3; k = i + 1025;
 						ME_Vertices[z1 + typ].z = xc;
 						ME_Vertices[z1 + typ].y = RES.terrain_high[k];
 						ME_Vertices[z1 + typ].x = zc + 6;
-						ME_Uvs[z1 + typ] = ruui_D;
+						ME_Uvs[z1 + typ] = uv_D;
 						ME_Colors[z1 + typ].r = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].r / 255.0f, 2.2f));
 						ME_Colors[z1 + typ].g = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].g / 255.0f, 2.2f));
 						ME_Colors[z1 + typ].b = (byte)(255.0f * Mathf.Pow(RES.texplanetG[RES.terrain_tex[i]].b / 255.0f, 2.2f));
 						ME_Colors[z1 + typ].a = (byte)(255.0f * Mathf.Pow(RES.terrain_shadow[k] / 255.0f, 2.2f));
-						ACOL_r01 += ME_Vertices[z1 + typ].y;
-						ACOL_g01 += ME_Colors[z1 + typ].r;
-						ACOL_b01 += ME_Colors[z1 + typ].g;
-						ACOL_a01 += ME_Colors[z1 + typ].b;
-						ACOL_s01 += ME_Colors[z1 + typ].a;
+						sum_height += ME_Vertices[z1 + typ].y;
+						sum_r += ME_Colors[z1 + typ].r;
+						sum_g += ME_Colors[z1 + typ].g;
+						sum_b += ME_Colors[z1 + typ].b;
+						sum_shadow += ME_Colors[z1 + typ].a;
 
 						typ = 4;
 						ME_Vertices[z1 + typ].z = xc + 3;
 						// The centre vertex takes the mean height, colour and shadow of the four
 						// corners. Example: heights 10, 12, 14, 16 give 13.
-						ME_Vertices[z1 + typ].y = ACOL_r01 / 4;
+						ME_Vertices[z1 + typ].y = sum_height / 4;
 						ME_Vertices[z1 + typ].x = zc + 3;
-						ME_Uvs[z1 + typ] = ruui_E;
-						ME_Colors[z1 + typ].r =(byte)( ACOL_g01 / 4);
-						ME_Colors[z1 + typ].g =(byte)( ACOL_b01 / 4);
-						ME_Colors[z1 + typ].b =(byte)( ACOL_a01 / 4);
-						ME_Colors[z1 + typ].a =(byte)( ACOL_s01 / 4);
+						ME_Uvs[z1 + typ] = uv_E;
+						ME_Colors[z1 + typ].r =(byte)( sum_r / 4);
+						ME_Colors[z1 + typ].g =(byte)( sum_g / 4);
+						ME_Colors[z1 + typ].b =(byte)( sum_b / 4);
+						ME_Colors[z1 + typ].a =(byte)( sum_shadow / 4);
 						
 						typ = 12 * (xs2 + CHUNKSIZE * zs2);
 						// A fan of four triangles around the centre, one per cell edge.
@@ -1109,7 +1107,7 @@ public class PrepareTerrain : MonoBehaviour
                 me.triangles = ME_Triangles;
                 me.RecalculateNormals();
 
-                GameObject Go = new GameObject("GO_chunk_A_" + x_[0] + x_[1]);
+                GameObject Go = new GameObject("GO_chunk_A_" + chunk_digits[0] + chunk_digits[1]);
                 (Go.AddComponent(typeof(MeshFilter)) as MeshFilter).mesh = me;
 				
 				MeshRenderer renderer = Go.AddComponent(typeof(MeshRenderer)) as MeshRenderer;
@@ -1177,7 +1175,6 @@ public class PrepareTerrain : MonoBehaviour
         // (256*256) must match each frame array.
         WasserCurrent = new Texture2D(256,256);
 
-        Color32 cola;
         WasserAllConverted = new Color32[CHUNKSIZE][];
         
         for (k = 0; k < CHUNKSIZE; k++)
@@ -1202,9 +1199,7 @@ public class PrepareTerrain : MonoBehaviour
             
                 k = (7 - ya) * 8 + xs1;
                 
-                cola = WasserTexturAllInOne.GetPixel(xs2, zs2);
-                
-                WasserAllConverted[k][yb * 256 + xs3] = cola;
+                WasserAllConverted[k][yb * 256 + xs3] = WasserTexturAllInOne.GetPixel(xs2, zs2);
             }
         }
 

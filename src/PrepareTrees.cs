@@ -35,14 +35,14 @@ public class PrepareTrees : MonoBehaviour
 
         // Atlas is 2048x2048: each of the 16 tree slots is a 128-row band, split into eight
         // 256-wide columns of which column 0 is the source image and 1..7 are darker copies.
-        Color32[] cte = new Color32[2048 * 2048];
+        Color32[] atlas_pixels = new Color32[2048 * 2048];
 
         float sx, sy, wx, wy, wz;
         Int32 o;
         Color32 a, b, c, d;
-        Color32 cw = (Color32)Color.white;
+        Color32 cw = Color.white;
 
-        for (l = 0; l < 16; l++)
+        for (l = 0; l < RES.MAX_OBJ_PER_TILESET; l++)
         {
             u = RES.obj_tex_index[l];
 
@@ -81,7 +81,7 @@ public class PrepareTrees : MonoBehaviour
                         if (a.a < 255 && b.a < 255 && c.a < 255 && d.a < 255) { cw.a = 0; }
                         // Writes rows bottom-up and slots from the top, because texture row 0 is
                         // the bottom of the image; slot l lands in band 15-l.
-                        cte[(15 - l) * 128 * 2048 + (127 - v) * 2048 + w] = cw;
+                        atlas_pixels[(15 - l) * 128 * 2048 + (127 - v) * 2048 + w] = cw;
                     }
                 }
                 for (v = 0; v < 128; v++)
@@ -97,17 +97,17 @@ public class PrepareTrees : MonoBehaviour
                             // Colour is raised to 1.6, scaled, then raised to 0.625 (=1/1.6), so
                             // darkening acts on roughly linear values rather than straight on
                             // bytes.
-                            pos.x = Mathf.Pow(cte[h].r / 255.0f, 1.6f);
-                            pos.y = Mathf.Pow(cte[h].g / 255.0f, 1.6f);
-                            pos.z = Mathf.Pow(cte[h].b / 255.0f, 1.6f);
+                            pos.x = Mathf.Pow(atlas_pixels[h].r / 255.0f, 1.6f);
+                            pos.y = Mathf.Pow(atlas_pixels[h].g / 255.0f, 1.6f);
+                            pos.z = Mathf.Pow(atlas_pixels[h].b / 255.0f, 1.6f);
                             pos = pos * y / 255.0f;
                             pos.x = 255 * Mathf.Pow(pos.x, 0.625f);
                             pos.y = 255 * Mathf.Pow(pos.y, 0.625f);
                             pos.z = 255 * Mathf.Pow(pos.z, 0.625f);
-                            cte[h + m * 256].r = (byte)pos.x;
-                            cte[h + m * 256].g = (byte)pos.y;
-                            cte[h + m * 256].b = (byte)pos.z;
-                            cte[h + m * 256].a = cte[h].a;
+                            atlas_pixels[h + m * 256].r = (byte)pos.x;
+                            atlas_pixels[h + m * 256].g = (byte)pos.y;
+                            atlas_pixels[h + m * 256].b = (byte)pos.z;
+                            atlas_pixels[h + m * 256].a = atlas_pixels[h].a;
                         }
                     }
                 }
@@ -115,7 +115,7 @@ public class PrepareTrees : MonoBehaviour
         }
 
         tilesetsA = new Texture2D(2048, 2048, TextureFormat.ARGB32, true);
-        tilesetsA.SetPixels32(cte);
+        tilesetsA.SetPixels32(atlas_pixels);
         tilesetsA.wrapMode = TextureWrapMode.Repeat;
         if (TN_Menu.TEX_FILTER_MODE == 0) { tilesetsA.filterMode = FilterMode.Point; }
         if (TN_Menu.TEX_FILTER_MODE == 1) { tilesetsA.filterMode = FilterMode.Bilinear; }
@@ -140,21 +140,21 @@ public class PrepareTrees : MonoBehaviour
 
         Color ct;
         ct = new Color(0.5f, 0.5f, 0.1f);
-        char[] c2 = new char[2];
+        char[] block_digits = new char[2];
 
         // The two quads stand at 45 and 135 degrees, crossing at right angles.
-        float ai = 45 / 180.0f * Mathf.PI;
-        float sby = Mathf.Sin(ai);
-        float cay = Mathf.Cos(ai);
-        float bki  = 135 / 180.0f * Mathf.PI;
-        float stz = Mathf.Sin(bki);
-        float ctt = Mathf.Cos(bki);
+        float angle_a = 45 / 180.0f * Mathf.PI;
+        float sin_a = Mathf.Sin(angle_a);
+        float cos_a = Mathf.Cos(angle_a);
+        float angle_b  = 135 / 180.0f * Mathf.PI;
+        float sin_b = Mathf.Sin(angle_b);
+        float cos_b = Mathf.Cos(angle_b);
 
         float dx = 1.0f;
         float dy = 1.0f;
-        Int32 c1;
+        Int32 tree_count;
         float b6, b7, b8, b9;
-        Int32 v8;
+        Int32 shade_column;
 
 
         for (u = 0; u < 8; u++)
@@ -163,7 +163,7 @@ public class PrepareTrees : MonoBehaviour
             {
                 // First pass counts trees in this block so the vertex and index arrays can be
                 // sized exactly: 8 vertices and 24 indices per tree.
-                c1 = 0;
+                tree_count = 0;
                 for (v = 0; v < 16; v++)
                 {
                     for (w = 0; w < 16; w++)
@@ -171,13 +171,13 @@ public class PrepareTrees : MonoBehaviour
                         // terrain_tree is 128 cells wide; each block covers 16x16 of those cells.
                         m = w + e * 16 + (v + u * 16) * 128;
                         if (RES.terrain_tree[m] > 0)
-                        { c1 = c1 + RES.tileset_num[RES.terrain_tree[m] - 1]; }
+                        { tree_count = tree_count + RES.tileset_num[RES.terrain_tree[m] - 1]; }
                     }
                 }
 
-                Vector3[] eas = new Vector3[8 * c1];
-                Vector2[] bps = new Vector2[8 * c1];
-                Int32[] bds = new Int32[24 * c1];
+                Vector3[] tree_verts = new Vector3[8 * tree_count];
+                Vector2[] tree_uvs = new Vector2[8 * tree_count];
+                Int32[] tree_tris = new Int32[24 * tree_count];
                 // A new material is made for every block, though all share the same atlas texture.
                 TreeMaterial = new Material(Shader.Find("Unlit/RMS_UnlitTexCutOut"));
                 TreeMaterial.SetColor("_MyFogColor", RES.Fog_Color);
@@ -188,9 +188,9 @@ public class PrepareTrees : MonoBehaviour
                 Mesh msh = new Mesh();
 
                 // Block digits go into the object names; for 0..7 they are always '0'..'7'.
-                if (e < 10) { c2[0] = (char)(48 + e); } else { c2[0] = (char)((65) + (e - 10)); }
-                if (u < 10) { c2[1] = (char)(48 + u); } else { c2[1] = (char)((65) + (u - 10)); }
-                msh.name = "ME_treesD_" + (c2[0]).ToString() + (c2[1]).ToString();
+                if (e < 10) { block_digits[0] = (char)(48 + e); } else { block_digits[0] = (char)((65) + (e - 10)); }
+                if (u < 10) { block_digits[1] = (char)(48 + u); } else { block_digits[1] = (char)((65) + (u - 10)); }
+                msh.name = "ME_treesD_" + (block_digits[0]).ToString() + (block_digits[1]).ToString();
 
                 j = 0;
                 for (v = 0; v < 64; v++)
@@ -199,12 +199,12 @@ public class PrepareTrees : MonoBehaviour
                     {
 
                         // tile_map is 512 wide; each block covers 64x64 of its cells. The number
-                        // of cells found here must match c1 or the arrays overflow or leave unset
-                        // entries.
+                        // of cells found here must match tree_count or the arrays overflow or leave
+                        // unset entries.
                         m = w + e * 64 + 512 * (v + u * 64);
                         if (RES.tile_map_tex[m] < 255)
                         {
-                            h = 15 - RES.obj_tex_reindex[(Int32)RES.tile_map_tex[m]];
+                            h = 15 - RES.obj_tex_reindex[RES.tile_map_tex[m]];
                             pos.x = RES.tile_map_pos[m].x;
                             pos.z = RES.tile_map_pos[m].z;
 
@@ -226,70 +226,70 @@ public class PrepareTrees : MonoBehaviour
                             RES.tile_map_index[m] = j;
                             // Darker ground shadow picks a darker atlas column: shadow 255 gives
                             // column 0, and shadow 38 or less the darkest shaded copy, column 7.
-                            v8 = (255 - RES.terrain_shadow[k]) / 31; if (v8 > 7) { v8 = 7; }
-                            float tmp0 = 80.0f;
-                            float tmp1 = tmp0 / 2;
+                            shade_column = (255 - RES.terrain_shadow[k]) / 31; if (shade_column > 7) { shade_column = 7; }
+                            float width_div = 80.0f;
+                            float height_div = width_div / 2;
 
                             // Quad half-width is source width / 80 and height is source height /
                             // 40, so size follows the source image.
-                            dx = RES.obj_tex_sx[RES.obj_tex_index[15 - h]] / tmp0;
-                            dy = RES.obj_tex_sy[RES.obj_tex_index[15 - h]] / tmp1;
+                            dx = RES.obj_tex_sx[RES.obj_tex_index[15 - h]] / width_div;
+                            dy = RES.obj_tex_sy[RES.obj_tex_index[15 - h]] / height_div;
                             RES.tile_map_size[m].x = dx;
                             RES.tile_map_size[m].y = dy;
 
                             g = j * 4 * 2;
-                            float tmp2 = cay * dx;
-                            float tmp3 = ctt * dx;
-                            float tmp4 = sby * dx;
-                            float tmp5 = stz * dx;
+                            float off_ax = cos_a * dx;
+                            float off_bx = cos_b * dx;
+                            float off_az = sin_a * dx;
+                            float off_bz = sin_b * dx;
 
-                            eas[g].x = pos.x + tmp2;
-                            eas[g].y = pos.y;
-                            eas[g].z = pos.z + tmp4;
-                            eas[g + 1].x = pos.x - tmp2;
-                            eas[g + 1].y = pos.y;
-                            eas[g + 1].z = pos.z - tmp4;
+                            tree_verts[g].x = pos.x + off_ax;
+                            tree_verts[g].y = pos.y;
+                            tree_verts[g].z = pos.z + off_az;
+                            tree_verts[g + 1].x = pos.x - off_ax;
+                            tree_verts[g + 1].y = pos.y;
+                            tree_verts[g + 1].z = pos.z - off_az;
 
-                            eas[g + 2].x = pos.x - tmp2;
-                            eas[g + 2].y = pos.y + dy;
-                            eas[g + 2].z = pos.z - tmp4;
-                            eas[g + 3].x = pos.x + tmp2;
-                            eas[g + 3].y = pos.y + dy;
-                            eas[g + 3].z = pos.z + tmp4;                 
+                            tree_verts[g + 2].x = pos.x - off_ax;
+                            tree_verts[g + 2].y = pos.y + dy;
+                            tree_verts[g + 2].z = pos.z - off_az;
+                            tree_verts[g + 3].x = pos.x + off_ax;
+                            tree_verts[g + 3].y = pos.y + dy;
+                            tree_verts[g + 3].z = pos.z + off_az;                 
                             
                             // U insets of 0.00125 keep bilinear sampling inside the 256-texel
                             // column; V insets of 0.000625 do the same for the 128-row band.
-                            bps[g].x = 0.00125f + v8 * 0.125f;
-                            bps[g + 1].x = 0.12375f + v8 * 0.125f;
-                            bps[g + 2].x = 0.12375f + v8 * 0.125f;
-                            bps[g + 3].x = 0.00125f + v8 * 0.125f;
-                            bps[g + 4].x = 0.00125f + v8 * 0.125f;
-                            bps[g + 5].x = 0.12375f + v8 * 0.125f;
-                            bps[g + 6].x = 0.12375f + v8 * 0.125f;
-                            bps[g + 7].x = 0.00125f + v8 * 0.125f;
+                            tree_uvs[g].x = 0.00125f + shade_column * 0.125f;
+                            tree_uvs[g + 1].x = 0.12375f + shade_column * 0.125f;
+                            tree_uvs[g + 2].x = 0.12375f + shade_column * 0.125f;
+                            tree_uvs[g + 3].x = 0.00125f + shade_column * 0.125f;
+                            tree_uvs[g + 4].x = 0.00125f + shade_column * 0.125f;
+                            tree_uvs[g + 5].x = 0.12375f + shade_column * 0.125f;
+                            tree_uvs[g + 6].x = 0.12375f + shade_column * 0.125f;
+                            tree_uvs[g + 7].x = 0.00125f + shade_column * 0.125f;
 
-                            bps[g].y = 0.000625f + h * 0.0625f;
-                            bps[g + 1].y = 0.000625f + h * 0.0625f;
-                            bps[g + 2].y = 0.061875f + h * 0.0625f;
-                            bps[g + 3].y = 0.061875f + h * 0.0625f;
-                            bps[g + 4].y = 0.000625f + h * 0.0625f;
-                            bps[g + 5].y = 0.000625f + h * 0.0625f;
-                            bps[g + 6].y = 0.061875f + h * 0.0625f;
-                            bps[g + 7].y = 0.061875f + h * 0.0625f;
+                            tree_uvs[g].y = 0.000625f + h * 0.0625f;
+                            tree_uvs[g + 1].y = 0.000625f + h * 0.0625f;
+                            tree_uvs[g + 2].y = 0.061875f + h * 0.0625f;
+                            tree_uvs[g + 3].y = 0.061875f + h * 0.0625f;
+                            tree_uvs[g + 4].y = 0.000625f + h * 0.0625f;
+                            tree_uvs[g + 5].y = 0.000625f + h * 0.0625f;
+                            tree_uvs[g + 6].y = 0.061875f + h * 0.0625f;
+                            tree_uvs[g + 7].y = 0.061875f + h * 0.0625f;
 
-                            eas[g + 4].x = pos.x + tmp3;
-                            eas[g + 4].y = pos.y;
-                            eas[g + 4].z = pos.z + tmp5;
-                            eas[g + 5].x = pos.x - tmp3; 
-                            eas[g + 5].y = pos.y;
-                            eas[g + 5].z = pos.z - tmp5;
+                            tree_verts[g + 4].x = pos.x + off_bx;
+                            tree_verts[g + 4].y = pos.y;
+                            tree_verts[g + 4].z = pos.z + off_bz;
+                            tree_verts[g + 5].x = pos.x - off_bx; 
+                            tree_verts[g + 5].y = pos.y;
+                            tree_verts[g + 5].z = pos.z - off_bz;
 
-                            eas[g + 6].x = pos.x - tmp3;
-                            eas[g + 6].y = pos.y + dy;
-                            eas[g + 6].z = pos.z - tmp5;
-                            eas[g + 7].x = pos.x + tmp3;
-                            eas[g + 7].y = pos.y + dy;
-                            eas[g + 7].z = pos.z + tmp5;
+                            tree_verts[g + 6].x = pos.x - off_bx;
+                            tree_verts[g + 6].y = pos.y + dy;
+                            tree_verts[g + 6].z = pos.z - off_bz;
+                            tree_verts[g + 7].x = pos.x + off_bx;
+                            tree_verts[g + 7].y = pos.y + dy;
+                            tree_verts[g + 7].z = pos.z + off_bz;
 
 
                             j++;
@@ -301,48 +301,48 @@ public class PrepareTrees : MonoBehaviour
                 // Blocks with no trees get no mesh or object; their array entries stay null.
                 if (j > 0)
                 {
-                    msh.vertices = eas;
-                    msh.uv = bps;
-                    for (v = 0; v < c1; v++)
+                    msh.vertices = tree_verts;
+                    msh.uv = tree_uvs;
+                    for (v = 0; v < tree_count; v++)
                     {
                         // Each quad is indexed in both windings, so it is visible from both sides.
                         w = 24 * v;
-                        bds[w] = (8 * v);
-                        bds[w + 1] = 1 + (8 * v);
-                        bds[w + 2] = 2 + (8 * v);
-                        bds[w + 3] = (8 * v);
-                        bds[w + 3 + 1] = 2 + (8 * v);
-                        bds[w + 3 + 2] = 3 + (8 * v);
-                        bds[w + 6 + 0] = 2 + (8 * v);
-                        bds[w + 6 + 1] = 1 + (8 * v);
-                        bds[w + 6 + 2] = (8 * v);
-                        bds[w + 9 + 0] = 3 + (8 * v);
-                        bds[w + 9 + 1] = 2 + (8 * v);
-                        bds[w + 9 + 2] = (8 * v);
+                        tree_tris[w] = (8 * v);
+                        tree_tris[w + 1] = 1 + (8 * v);
+                        tree_tris[w + 2] = 2 + (8 * v);
+                        tree_tris[w + 3] = (8 * v);
+                        tree_tris[w + 3 + 1] = 2 + (8 * v);
+                        tree_tris[w + 3 + 2] = 3 + (8 * v);
+                        tree_tris[w + 6 + 0] = 2 + (8 * v);
+                        tree_tris[w + 6 + 1] = 1 + (8 * v);
+                        tree_tris[w + 6 + 2] = (8 * v);
+                        tree_tris[w + 9 + 0] = 3 + (8 * v);
+                        tree_tris[w + 9 + 1] = 2 + (8 * v);
+                        tree_tris[w + 9 + 2] = (8 * v);
                         // 2nd
-                        bds[w + 12] = (8 * v) + 4;
-                        bds[w + 12 + 1] = 1 + (8 * v) + 4;
-                        bds[w + 12 + 2] = 2 + (8 * v) + 4;
-                        bds[w + 15] = (8 * v) + 4;
-                        bds[w + 15 + 1] = 2 + (8 * v) + 4;
-                        bds[w + 15 + 2] = 3 + (8 * v) + 4;
-                        bds[w + 18 + 0] = 2 + (8 * v) + 4;
-                        bds[w + 18 + 1] = 1 + (8 * v) + 4;
-                        bds[w + 18 + 2] = (8 * v) + 4;
-                        bds[w + 21 + 0] = 3 + (8 * v) + 4;
-                        bds[w + 21 + 1] = 2 + (8 * v) + 4;
-                        bds[w + 21 + 2] = (8 * v) + 4;
+                        tree_tris[w + 12] = (8 * v) + 4;
+                        tree_tris[w + 12 + 1] = 1 + (8 * v) + 4;
+                        tree_tris[w + 12 + 2] = 2 + (8 * v) + 4;
+                        tree_tris[w + 15] = (8 * v) + 4;
+                        tree_tris[w + 15 + 1] = 2 + (8 * v) + 4;
+                        tree_tris[w + 15 + 2] = 3 + (8 * v) + 4;
+                        tree_tris[w + 18 + 0] = 2 + (8 * v) + 4;
+                        tree_tris[w + 18 + 1] = 1 + (8 * v) + 4;
+                        tree_tris[w + 18 + 2] = (8 * v) + 4;
+                        tree_tris[w + 21 + 0] = 3 + (8 * v) + 4;
+                        tree_tris[w + 21 + 1] = 2 + (8 * v) + 4;
+                        tree_tris[w + 21 + 2] = (8 * v) + 4;
 
                     }
-                    msh.triangles = bds;
-                    GameObject tree = new GameObject("GO_treesD_" + c2[0].ToString() + c2[1].ToString());
+                    msh.triangles = tree_tris;
+                    GameObject tree = new GameObject("GO_treesD_" + block_digits[0].ToString() + block_digits[1].ToString());
                     tree.AddComponent(typeof(MeshFilter));
                     tree.AddComponent(typeof(MeshRenderer));
                     (tree.GetComponent(typeof(MeshFilter)) as MeshFilter).mesh = msh;
                     (tree.GetComponent(typeof(MeshRenderer)) as MeshRenderer).material = TreeMaterial;
 
                     // Arrays are indexed by block e + 8*u.
-                    ME_treeD_UV[e + 8 * u] = bps;
+                    ME_treeD_UV[e + 8 * u] = tree_uvs;
                     ME_treesD[e + 8 * u] = msh;
                     GO_treesD[e + 8 * u] = tree;
                 }
