@@ -37,7 +37,7 @@ public class Enemies : MonoBehaviour {
 	private static float explosion_end;
 
 	void Awake() {
-		int i, b, xx, zz, bla, k = 0, o = 0;
+		int i, b, xx, zz, cell_index, k = 0, o = 0;
 		float x, z, dx, dz;
 		MeshRenderer mr;
 
@@ -112,9 +112,9 @@ public class Enemies : MonoBehaviour {
 				zz = (int)(z / 6f);
 				MISS_OBJ_AABB_min[o] = new Vector3(xx * 6f, PrepareTerrain.READ_HIGH(x, z), zz * 6f);
 				MISS_OBJ_AABB_max[o] = MISS_OBJ_AABB_min[o] + new Vector3(6f, 6f, 6f);
-				bla = (xx - 256) + (zz - 256) * 512;
-				if (OBJ_POS_MAP[bla] == 255) OBJ_POS_MAP[bla] = (byte)o;
-				else OBJ_POS_MAK[bla] = (byte)o;
+				cell_index = (xx - 256) + (zz - 256) * 512;
+				if (OBJ_POS_MAP[cell_index] == 255) OBJ_POS_MAP[cell_index] = (byte)o;
+				else OBJ_POS_MAK[cell_index] = (byte)o;
 				o++;
 			}
 		}

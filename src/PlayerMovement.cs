@@ -682,11 +682,11 @@ public class PlayerMovement: MonoBehaviour {
 
     // Clip length in seconds is samples / sample rate, e.g. 44100 samples at 22050 Hz = 2 s. It is
     // used to tell when a source is free again.
-    SpielerSchuss_clip [0] = AudioClip.Create ("PLRSHOTSND0", RES.tn_sounds_length [004], 1, (int) RES.tn_sounds_samplerate [004], false);
+    SpielerSchuss_clip [0] = AudioClip.Create ("PLRSHOTSND0", RES.tn_sounds_length [004], 1, RES.tn_sounds_samplerate [004], false);
     SpielerSchuss_clip [0].SetData (RES.tn_sounds [004], 0);
     SpielerSchuss_clip_length[0] = (float) RES.tn_sounds_length [004] / (float) RES.tn_sounds_samplerate [004];
 
-    SpielerSchuss_clip [1] = AudioClip.Create ("PLRSHOTSND1", RES.tn_sounds_length [017], 1, (int) RES.tn_sounds_samplerate [017], false);
+    SpielerSchuss_clip [1] = AudioClip.Create ("PLRSHOTSND1", RES.tn_sounds_length [017], 1, RES.tn_sounds_samplerate [017], false);
     SpielerSchuss_clip [1].SetData (RES.tn_sounds [017], 0);
     SpielerSchuss_clip_length[1] = (float) RES.tn_sounds_length [017] / (float) RES.tn_sounds_samplerate [017];
 
@@ -754,62 +754,62 @@ public class PlayerMovement: MonoBehaviour {
 
     int kl = 0;
     int soundnum = 9;
-    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, (int) RES.tn_sounds_samplerate [soundnum], false);
+    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, RES.tn_sounds_samplerate [soundnum], false);
     SpielerSound_clip [kl].SetData (RES.tn_sounds [soundnum], 0);
     SpielerSound_clip_length[kl] = (float) RES.tn_sounds_length [soundnum] / (float) RES.tn_sounds_samplerate [soundnum];
     kl = 1;
     soundnum = 10;
-    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, (int) RES.tn_sounds_samplerate [soundnum], false);
+    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, RES.tn_sounds_samplerate [soundnum], false);
     SpielerSound_clip [kl].SetData (RES.tn_sounds [soundnum], 0);
     SpielerSound_clip_length[kl] = (float) RES.tn_sounds_length [soundnum] / (float) RES.tn_sounds_samplerate [soundnum];
     kl = 2;
     soundnum = 11;
-    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, (int) RES.tn_sounds_samplerate [soundnum], false);
+    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, RES.tn_sounds_samplerate [soundnum], false);
     SpielerSound_clip [kl].SetData (RES.tn_sounds [soundnum], 0);
     SpielerSound_clip_length[kl] = (float) RES.tn_sounds_length [soundnum] / (float) RES.tn_sounds_samplerate [soundnum];
     kl = 3;
     soundnum = 12;
-    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, (int) RES.tn_sounds_samplerate [soundnum], false);
+    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, RES.tn_sounds_samplerate [soundnum], false);
     SpielerSound_clip [kl].SetData (RES.tn_sounds [soundnum], 0);
     SpielerSound_clip_length[kl] = (float) RES.tn_sounds_length [soundnum] / (float) RES.tn_sounds_samplerate [soundnum];
     kl = 4;
     soundnum = 13;
-    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, (int) RES.tn_sounds_samplerate [soundnum], false);
+    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, RES.tn_sounds_samplerate [soundnum], false);
     SpielerSound_clip [kl].SetData (RES.tn_sounds [soundnum], 0);
     SpielerSound_clip_length[kl] = (float) RES.tn_sounds_length [soundnum] / (float) RES.tn_sounds_samplerate [soundnum];
     kl = 5;
     soundnum = 14;
-    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, (int) RES.tn_sounds_samplerate [soundnum], false);
+    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, RES.tn_sounds_samplerate [soundnum], false);
     SpielerSound_clip [kl].SetData (RES.tn_sounds [soundnum], 0);
     SpielerSound_clip_length[kl] = (float) RES.tn_sounds_length [soundnum] / (float) RES.tn_sounds_samplerate [soundnum];
     kl = 6;
     soundnum = 15;
-    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, (int) RES.tn_sounds_samplerate [soundnum], false);
+    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, RES.tn_sounds_samplerate [soundnum], false);
     SpielerSound_clip [kl].SetData (RES.tn_sounds [soundnum], 0);
     SpielerSound_clip_length[kl] = (float) RES.tn_sounds_length [soundnum] / (float) RES.tn_sounds_samplerate [soundnum];
     kl = 7;
     soundnum = 16;
-    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, (int) RES.tn_sounds_samplerate [soundnum], false);
+    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, RES.tn_sounds_samplerate [soundnum], false);
     SpielerSound_clip [kl].SetData (RES.tn_sounds [soundnum], 0);
     SpielerSound_clip_length[kl] = (float) RES.tn_sounds_length [soundnum] / (float) RES.tn_sounds_samplerate [soundnum];
     kl = 8;
     soundnum = 18;
-    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, (int) RES.tn_sounds_samplerate [soundnum], false);
+    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, RES.tn_sounds_samplerate [soundnum], false);
     SpielerSound_clip [kl].SetData (RES.tn_sounds [soundnum], 0);
     SpielerSound_clip_length[kl] = (float) RES.tn_sounds_length [soundnum] / (float) RES.tn_sounds_samplerate [soundnum];
     kl = 9;
     soundnum = 19;
-    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, (int) RES.tn_sounds_samplerate [soundnum], false);
+    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, RES.tn_sounds_samplerate [soundnum], false);
     SpielerSound_clip [kl].SetData (RES.tn_sounds [soundnum], 0);
     SpielerSound_clip_length[kl] = (float) RES.tn_sounds_length [soundnum] / (float) RES.tn_sounds_samplerate [soundnum];
     kl = 10;
     soundnum = 20;
-    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, (int) RES.tn_sounds_samplerate [soundnum], false);
+    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, RES.tn_sounds_samplerate [soundnum], false);
     SpielerSound_clip [kl].SetData (RES.tn_sounds [soundnum], 0);
     SpielerSound_clip_length[kl] = (float) RES.tn_sounds_length [soundnum] / (float) RES.tn_sounds_samplerate [soundnum];
     kl = 11;
     soundnum = 21;
-    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, (int) RES.tn_sounds_samplerate [soundnum], false);
+    SpielerSound_clip [kl] = AudioClip.Create ("PLAYERSND", RES.tn_sounds_length [soundnum], 1, RES.tn_sounds_samplerate [soundnum], false);
     SpielerSound_clip [kl].SetData (RES.tn_sounds [soundnum], 0);
     SpielerSound_clip_length[kl] = (float) RES.tn_sounds_length [soundnum] / (float) RES.tn_sounds_samplerate [soundnum];
 
@@ -959,7 +959,7 @@ public class PlayerMovement: MonoBehaviour {
 
             // Each 16-bit sample takes two bytes. For stereo the count includes both interleaved
             // channels, which is the layout AudioClip.SetData expects.
-            int anzahl_samples = wavdatalength; if (wavbitpersample == 16) {anzahl_samples = (int) (wavdatalength/2);}
+            int anzahl_samples = wavdatalength; if (wavbitpersample == 16) {anzahl_samples = wavdatalength/2;}
 
             tn_music_data = new float[anzahl_samples];
 
@@ -1004,8 +1004,7 @@ public class PlayerMovement: MonoBehaviour {
             tn_music_next_time = Time.time + tn_music_length;            
           }
           else {
-            string Logfile_Zeile1 = "ERROR reading wav-file: "+MENURES.ALL_MUSIC[m];
-            File.AppendAllLines("UNIVTNStartupLog.txt", new [] {Logfile_Zeile1});
+            File.AppendAllLines("UNIVTNStartupLog.txt", new [] {"ERROR reading wav-file: "+MENURES.ALL_MUSIC[m]});
           }
         }
       }
@@ -1023,7 +1022,7 @@ public class PlayerMovement: MonoBehaviour {
       tn_rain_as.rolloffMode = AudioRolloffMode.Linear;
       tn_rain_as.clip = tn_rain;
       if (TN_Menu.PLAY_RAIN_FULL) {
-        tn_rain_full = AudioClip.Create ("TN_RAIN_FULL_SND", RES.tn_sounds_length [22], 1, (int) RES.tn_sounds_samplerate [22], false);
+        tn_rain_full = AudioClip.Create ("TN_RAIN_FULL_SND", RES.tn_sounds_length [22], 1, RES.tn_sounds_samplerate [22], false);
         tn_rain_full.SetData (RES.tn_sounds [22], 0);
         tn_rain_as.clip = tn_rain_full;
       }
@@ -1074,8 +1073,8 @@ public class PlayerMovement: MonoBehaviour {
     int xxx;
     int zzz;
     int ij;
-    int blabla;
-    int bla;
+    int tile_tex;
+    int cell_index;
     int i,j,k;
 
     // Rig and camera positions are captured before this frame's move. Movement is computed from
@@ -1280,7 +1279,7 @@ public class PlayerMovement: MonoBehaviour {
       }       
 
 
-      bool schuss_take_offset = false;
+      bool helm_toggle = false;
       bool hud_toggle = false;
       bool jump_once = false;
       bool jump_continuing = false;
@@ -1333,8 +1332,8 @@ public class PlayerMovement: MonoBehaviour {
       if ((Input.GetKeyDown("m")) || (weaponselect) || (contr_padPressed_once) || ((xbox_contr) && (Input.GetKeyDown("joystick button 1")))) {
         hud_toggle = true;
       }
-      if (contr_left) {if ( (Input.GetKeyDown("h")) || (contl_gripped_once) ) { schuss_take_offset = true; }}
-      if (xbox_contr) {if ( (Input.GetKeyDown("h")) || (Input.GetKeyDown("joystick button 2")) ) { schuss_take_offset = true; }}
+      if (contr_left) {if ( (Input.GetKeyDown("h")) || (contl_gripped_once) ) { helm_toggle = true; }}
+      if (xbox_contr) {if ( (Input.GetKeyDown("h")) || (Input.GetKeyDown("joystick button 2")) ) { helm_toggle = true; }}
       if ((Input.GetKeyDown("space")) || (contl_triggerPressed_once) || ((xbox_contr) && (xbox_TriggerPressed_once))) {
         jump_once = true;
       }
@@ -1414,7 +1413,7 @@ public class PlayerMovement: MonoBehaviour {
       if (hud_toggle == true) {
         if (HUDMapDisplay.MAP_is_visible == true) {HUDMapDisplay.MAP_is_visible = false;} else {HUDMapDisplay.MAP_is_visible=true;}
       }
-      if (schuss_take_offset == true) {
+      if (helm_toggle == true) {
         if (HUDMapDisplay.Helm_is_visible == true) {HUDMapDisplay.Helm_is_visible = false;} else {HUDMapDisplay.Helm_is_visible=true;}
       }
 
@@ -1501,15 +1500,15 @@ public class PlayerMovement: MonoBehaviour {
           for (ij=-1;ij<2;ij++) {
             for (i=-1;i<2;i++) {
               xxx = xx + i - 256; zzz = zz + ij - 256;
-              bla = zzz+(xxx*512);
-              blabla = RES.tile_map_tex [  bla ];
+              cell_index = zzz+(xxx*512);
+              tile_tex = RES.tile_map_tex [  cell_index ];
               // 255 marks an empty cell. A rock or tree blocks inside the radius tile_map_size.x,
               // compared squared.
-              if (blabla < 255) {
-                float dx = RES.tile_map_pos [  bla  ].x - new_rigpos.x;
-                float dz = RES.tile_map_pos [  bla  ].z - new_rigpos.z;
+              if (tile_tex < 255) {
+                float dx = RES.tile_map_pos [  cell_index  ].x - new_rigpos.x;
+                float dz = RES.tile_map_pos [  cell_index  ].z - new_rigpos.z;
                 float dd = dx*dx + dz*dz;
-                float collider = RES.tile_map_size [bla].x*RES.tile_map_size [bla].x;
+                float collider = RES.tile_map_size [cell_index].x*RES.tile_map_size [cell_index].x;
                 // On contact the move is cancelled and the player is bounced back. A small hop
                 // starts, and airborne drift is set to -0.42 times the current input, pushing away
                 // from the obstacle.
@@ -1537,10 +1536,10 @@ public class PlayerMovement: MonoBehaviour {
       //*****************
       // Sprites
       //*****************
-      bla = xx-256 + ((zz-256)*512);
+      cell_index = xx-256 + ((zz-256)*512);
 
       int index_sprite = -1;
-      int index_enemy = Enemies.OBJ_POS_MAP[bla];
+      int index_enemy = Enemies.OBJ_POS_MAP[cell_index];
 
       // Enemy boxes are looked up from a per-cell map; 255 means none. Inside the footprint, a
       // height from 1.5 below the box bottom up to 0.3 below its top counts as a collision. Up to
@@ -1578,7 +1577,7 @@ public class PlayerMovement: MonoBehaviour {
             }
           }
         }
-        index_enemy = Enemies.OBJ_POS_MAK[bla];
+        index_enemy = Enemies.OBJ_POS_MAK[cell_index];
         if (index_enemy < 255) {
           if ((Enemies.MISS_OBJ_AABB_min[index_enemy].x <= new_rigpos.x) && (new_rigpos.x <= Enemies.MISS_OBJ_AABB_max[index_enemy].x) && (Enemies.MISS_OBJ_AABB_min[index_enemy].z <= new_rigpos.z) && (new_rigpos.z <= Enemies.MISS_OBJ_AABB_max[index_enemy].z) ) {
             if ((Enemies.MISS_OBJ_AABB_min[index_enemy].y - 1.5f) < new_rigpos.y) {
@@ -2041,15 +2040,15 @@ public class PlayerMovement: MonoBehaviour {
         }
 
         ellbogen.y = ellbogen.y + desired_z;
-        Vector3 RechterArmOben = (schulter - ellbogen).normalized;
-        Vector3 RechterArmUnten = (expos - ellbogen).normalized;
-        Vector3 RechterArmUnten5 = ellbogen + (0.45f*RechterArmUnten);
+        Vector3 LinkerArmOben = (schulter - ellbogen).normalized;
+        Vector3 LinkerArmUnten = (expos - ellbogen).normalized;
+        Vector3 LinkerArmUnten5 = ellbogen + (0.45f*LinkerArmUnten);
 
-        GO_arm_links.transform.position = RechterArmUnten5;
-        GO_arm_links.transform.forward = RechterArmUnten;
+        GO_arm_links.transform.position = LinkerArmUnten5;
+        GO_arm_links.transform.forward = LinkerArmUnten;
         GO_arm_oben_links.transform.position = ellbogen;
-        GO_arm_oben_links.transform.forward = -RechterArmOben;
-        GO_arm_hand_links.transform.position = RechterArmUnten5;
+        GO_arm_oben_links.transform.forward = -LinkerArmOben;
+        GO_arm_hand_links.transform.position = LinkerArmUnten5;
       }
 
       // Energieanteil E-Psy 
@@ -2090,8 +2089,7 @@ public class PlayerMovement: MonoBehaviour {
         for (j=0; j<ARM_WEAPON_RECHTS_VX_NUM; j++) {
           Vector3 vx_a = ARM_WEAPON_RECHTS_VX_A [j];
           Vector3 vx_b = ARM_WEAPON_RECHTS_VX_B [j];
-          Vector3 vx_avg = (ARM_WEAPON_FAC_1*vx_a) + (ARM_WEAPON_FAC_2*vx_b);
-          ARM_WEAPON_RECHTS_VX_C [j] = vx_avg;
+          ARM_WEAPON_RECHTS_VX_C [j] = (ARM_WEAPON_FAC_1*vx_a) + (ARM_WEAPON_FAC_2*vx_b);
         }
         ARM_WEAPON_RECHTS_MF.mesh.vertices = ARM_WEAPON_RECHTS_VX_C;
       }
@@ -2167,8 +2165,8 @@ public class PlayerMovement: MonoBehaviour {
               // The distance is measured to the tree's vertical centre (base y plus half its
               // height), so a beam passing over the crown misses. The hit radius is
               // tile_map_size.x, compared squared.
-              float diagonal = RES.tile_map_pos [  ij  ].y + RES.tile_map_size [ij].y/2f - test_pos.y;
-              float dd = dx*dx + diagonal*diagonal + dz*dz;
+              float dy = RES.tile_map_pos [  ij  ].y + RES.tile_map_size [ij].y/2f - test_pos.y;
+              float dd = dx*dx + dy*dy + dz*dz;
               float collider = RES.tile_map_size [ij].x*RES.tile_map_size [ij].x;
               if (dd < collider) {
                 // Marking the cell 255 removes the tree from both movement collision and later
@@ -2296,11 +2294,11 @@ public class PlayerMovement: MonoBehaviour {
           Vector3 raus1 = rauso + 1*RichtungLaser;
           Vector3 rausn = rauso + (k*RichtungLaser);
 
-          float schwuacker = -0.38f;
-          Vector3 e1 = (schusv1+schwuacker)*scwruprichtung;
-          Vector3 e2 = (schusv2+schwuacker)*scwruprichtung;
-          Vector3 e3 = (schusv3+schwuacker)*scwruprichtung;
-          Vector3 e4 = (schusv4+schwuacker)*scwruprichtung;
+          float beam_row_offset = -0.38f;
+          Vector3 e1 = (schusv1+beam_row_offset)*scwruprichtung;
+          Vector3 e2 = (schusv2+beam_row_offset)*scwruprichtung;
+          Vector3 e3 = (schusv3+beam_row_offset)*scwruprichtung;
+          Vector3 e4 = (schusv4+beam_row_offset)*scwruprichtung;
 
           VX_SpielerSchuss [0] = e1+raus1;   //hinten links 
           VX_SpielerSchuss [1] = e1+rausn;   // vorne links
@@ -2317,11 +2315,11 @@ public class PlayerMovement: MonoBehaviour {
           Vector3 raus0 = (new_rigpos+(0.5f*cam_right)) + 0f*RichtungLaser;
           Vector3 raus1 = (new_rigpos+(0.5f*cam_right)) + 1*RichtungLaser;
           Vector3 rausn = (new_rigpos+(0.5f*cam_right)) + (k*RichtungLaser);
-          float kramuk = -0.7f;
-          Vector3 e1 = new Vector3(0f,schusv1+kramuk,0f);
-          Vector3 e2 = new Vector3(0f,schusv2+kramuk,0f);
-          Vector3 e3 = new Vector3(0f,schusv3+kramuk,0f);
-          Vector3 e4 = new Vector3(0f,schusv4+kramuk,0f);
+          float beam_row_offset = -0.7f;
+          Vector3 e1 = new Vector3(0f,schusv1+beam_row_offset,0f);
+          Vector3 e2 = new Vector3(0f,schusv2+beam_row_offset,0f);
+          Vector3 e3 = new Vector3(0f,schusv3+beam_row_offset,0f);
+          Vector3 e4 = new Vector3(0f,schusv4+beam_row_offset,0f);
           VX_SpielerSchuss [0] = e1+raus1;   //hinten links 
           VX_SpielerSchuss [1] = e1+rausn;   // vorne links
           VX_SpielerSchuss [2] = e2+raus0;   //hinten links   2.Zeile
@@ -2433,8 +2431,7 @@ public class PlayerMovement: MonoBehaviour {
 
       // Sonnen Sprite abgleichen....
       if (PrepareSky.SUNSPRITE_aktiv == true) { 
-        Vector3 SUNSPRITE_pos = play_cam_pos + PrepareSky.SUNSPRITE_DISTANCE*PrepareSky.SUNSPRITE_DIR;        
-        PrepareSky.SUNSPRITE.transform.position = SUNSPRITE_pos;
+        PrepareSky.SUNSPRITE.transform.position = play_cam_pos + PrepareSky.SUNSPRITE_DISTANCE*PrepareSky.SUNSPRITE_DIR;
       }     
 
       if (HUDMapDisplay.Helm_is_visible == true) { 
