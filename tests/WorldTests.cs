@@ -7,7 +7,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The game world as the program runs it, then the rules they rest on.
+// The game world as the program runs it, then the rules it rests on.
 public class WorldTests
 {
     // Starts the menu with these settings-file pairs (index, value), moves to the next mission
